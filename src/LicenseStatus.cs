@@ -1,0 +1,14 @@
+namespace LayerView {
+	/// <summary>
+	/// Licence and activation states.
+	/// </summary>
+	public enum LicenseStatus
+	{
+		Trial,
+		TrialExpired,
+		LicensedUnactivated,
+		ActivationExpired,
+		LicensedActivated,
+		LicenseExpired
+	}
+}
