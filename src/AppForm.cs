@@ -756,7 +756,7 @@ namespace LayerView
 			this.m_appPanel.Name="m_appPanel";
 			this.m_appPanel.Size=new System.Drawing.Size(640,453);
 			this.m_appPanel.TabIndex=2;
-			this.m_appPanel.View=1u;
+			this.m_appPanel.View=1;
 			// 
 			// m_mToolsPreferences
 			// 

@@ -173,34 +173,34 @@ namespace LayerView {
 			path.AddBezier(1+blayer+bplace, 1, 1+blayer+bplace+lip, 1, 1+blayer+bplace, 1+heightToolbar, 1+blayer+bplace+lip, 1+heightToolbar);
 			path.AddLine(1+blayer+bplace+20, 1+heightToolbar, w, 1+heightToolbar);
 			path.AddLine(w, 1+heightToolbar, w, 1+heightToolbar+heightBlueTab);
-			Pen bpen = new Pen(U.c(0xff819ec4), 1f);
+			Pen bpen = new Pen(LayerUtilities.ToColour(0xff819ec4), 1f);
 			// Fill them with a blue-white gradient
 			Point p1 = new Point(blayer/2,0);
 			Point p2 = new Point(blayer/2,heightToolbar+heightBlueTab);
 			float[] t1 = new float[]{ 0f, 0.333f, 0.334f, 1f };
-			Color[] c1 = new Color[] { U.c(0xfffefeff), U.c(0xffe5eaf5), U.c(0xffd4dbed), U.c(0xffe1e6f6)};
-			Brush lgb = U.getGradientBrush(p1, p2, t1, c1);
+			Color[] c1 = new Color[] { LayerUtilities.ToColour(0xfffefeff), LayerUtilities.ToColour(0xffe5eaf5), LayerUtilities.ToColour(0xffd4dbed), LayerUtilities.ToColour(0xffe1e6f6)};
+			Brush lgb = LayerUtilities.getGradientBrush(p1, p2, t1, c1);
 			g.FillRectangle(lgb, 0, 0, w, heightToolbar+heightBlueTab);
 			// Shade
 			g.TranslateTransform(1,0);
-			bpen.Color = U.c(0x60818e94);
+			bpen.Color = LayerUtilities.ToColour(0x60818e94);
 			g.DrawPath(bpen, path);
 			g.TranslateTransform(1,0);
-			bpen.Color = U.c(0x40818e94);
+			bpen.Color = LayerUtilities.ToColour(0x40818e94);
 			g.DrawPath(bpen, path);
 			g.TranslateTransform(1,0);
-			bpen.Color = U.c(0x20818e94);
+			bpen.Color = LayerUtilities.ToColour(0x20818e94);
 			g.DrawPath(bpen, path);
 			// And the border
 			g.TranslateTransform(-3,0);
-			bpen.Color = U.c(0xff819ec4);
+			bpen.Color = LayerUtilities.ToColour(0xff819ec4);
 			g.DrawPath(bpen, path);
 			// Fill it with a page-tab
 			Point p3 = new Point(blayer/2,1);
 			Point p4 = new Point(blayer/2,heightToolbar+heightBlueTab);
 			float[] t2 = new float[]{ 0f, 0.5f, 0.51f, 1f };
-			Color[] c2 = new Color[] { U.c(0xff4b90df), U.c(0xff295591), U.c(0xff183d76), U.c(0xff325e9e)};
-			lgb = U.getGradientBrush(p3, p4, t2, c2);
+			Color[] c2 = new Color[] { LayerUtilities.ToColour(0xff4b90df), LayerUtilities.ToColour(0xff295591), LayerUtilities.ToColour(0xff183d76), LayerUtilities.ToColour(0xff325e9e)};
+			lgb = LayerUtilities.getGradientBrush(p3, p4, t2, c2);
 			// The path is filled after its outline is drawn, so the fill paints over the inner
 			// half of the border and shadow.
 			g.FillPath(lgb, path);
@@ -208,14 +208,14 @@ namespace LayerView {
 			Point p5 = new Point(w-5,heightToolbar);
 			Point p6 = new Point(w-5,heightToolbar+heightBlueTab);
 			float[] t3 = new float[]{ 0f, 0.5f, 0.51f, 1f };
-			Color[] c3 = new Color[] { U.c(0xff4b90df), U.c(0xff295591), U.c(0xff183d76), U.c(0xff325e9e)};
-			lgb = U.getGradientBrush(p5, p6, t3, c3);
+			Color[] c3 = new Color[] { LayerUtilities.ToColour(0xff4b90df), LayerUtilities.ToColour(0xff295591), LayerUtilities.ToColour(0xff183d76), LayerUtilities.ToColour(0xff325e9e)};
+			lgb = LayerUtilities.getGradientBrush(p5, p6, t3, c3);
 			// The filter strip starts where the tab's curve ends: 165 + 10 + 20 = 195 pixels from
 			// the left.
 			int x = blayer + bplace + lip;
 			g.FillRectangle(lgb, new Rectangle(x, heightToolbar+1, w-x, heightBlueTab-1));
-			g.DrawLine(new Pen(U.c(0xffb4b4b4)), x, heightToolbar+2, x, heightToolbar+heightBlueTab);
-			g.DrawLine(new Pen(U.c(0xfff4f7fc)), x+1, heightToolbar+2, x+1, heightToolbar+heightBlueTab);
+			g.DrawLine(new Pen(LayerUtilities.ToColour(0xffb4b4b4)), x, heightToolbar+2, x, heightToolbar+heightBlueTab);
+			g.DrawLine(new Pen(LayerUtilities.ToColour(0xfff4f7fc)), x+1, heightToolbar+2, x+1, heightToolbar+heightBlueTab);
 			DoLayoutToolbar(new Rectangle(x, 0, w-x, heightToolbar));
 
 			// Some labels
@@ -231,9 +231,9 @@ namespace LayerView {
 
 			// Also draw that stupid line
 			g.SmoothingMode = SmoothingMode.None;
-			g.FillRectangle(new SolidBrush(U.c(0xff819ec4)), 0, heightToolbar + heightBlueTab, w, 1);
-			g.FillRectangle(new SolidBrush(U.c(0xff484848)), 0, heightToolbar + heightBlueTab + 1, w, 1);
-			g.FillRectangle(new SolidBrush(U.c(0xfff0f0f0)), 0, heightToolbar + heightBlueTab + 2, w, 3);
+			g.FillRectangle(new SolidBrush(LayerUtilities.ToColour(0xff819ec4)), 0, heightToolbar + heightBlueTab, w, 1);
+			g.FillRectangle(new SolidBrush(LayerUtilities.ToColour(0xff484848)), 0, heightToolbar + heightBlueTab + 1, w, 1);
+			g.FillRectangle(new SolidBrush(LayerUtilities.ToColour(0xfff0f0f0)), 0, heightToolbar + heightBlueTab + 2, w, 3);
 		}
 
 		private void DoLayoutToolbar(Rectangle r) {

@@ -562,7 +562,7 @@ namespace LayerView
             lock (this.m_invalidDrawInfos)
             {
                 Dictionary<int, Session> dictSessions = this.m_dump.Sessions.AllSessions;
-                System.Collections.IEnumerator enumerator = dictSessions == null ? null : dictSessions.Keys.GetEnumerator();
+                System.Collections.IEnumerator enumerator = dictSessions == null ? null : (System.Collections.IEnumerator)dictSessions.Keys.GetEnumerator();
                 int i = 0;
                 // In full-refresh mode every session in the dump is walked; otherwise only ids
                 // queued by InvalidateDrawInfo. Both run under the same lock the queue is filled
@@ -904,9 +904,9 @@ namespace LayerView
 				// draw the table headers
 				g.TranslateTransform(0, (float)(nScroll - nTableRowHeight));
 				Rectangle rTableHdr = new Rectangle(0, 0, nAvailWidth - 1, nTableRowHeight - 1);
-				g.FillRectangle(U.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { U.c(0xFFFFFFFF), U.c(0xFFFFFFFF), U.c(0xFFF7F8FA), U.c(0xFFF1F2F4) }), rTableHdr);
-				g.DrawLine(new Pen(U.c(0xFFD5D5D5)), rTableHdr.X, rTableHdr.Y + rTableHdr.Height, rTableHdr.X + rTableHdr.Width, rTableHdr.Y + rTableHdr.Height);
-				g.DrawLine(new Pen(U.c(0xFFFBFBFB)), rTableHdr.X, rTableHdr.Y + rTableHdr.Height + 1, rTableHdr.X + rTableHdr.Width, rTableHdr.Y + rTableHdr.Height + 1);
+				g.FillRectangle(LayerUtilities.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFF7F8FA), LayerUtilities.ToColour(0xFFF1F2F4) }), rTableHdr);
+				g.DrawLine(new Pen(LayerUtilities.ToColour(0xFFD5D5D5)), rTableHdr.X, rTableHdr.Y + rTableHdr.Height, rTableHdr.X + rTableHdr.Width, rTableHdr.Y + rTableHdr.Height);
+				g.DrawLine(new Pen(LayerUtilities.ToColour(0xFFFBFBFB)), rTableHdr.X, rTableHdr.Y + rTableHdr.Height + 1, rTableHdr.X + rTableHdr.Width, rTableHdr.Y + rTableHdr.Height + 1);
 				for (int nCol = 0; nCol < this.m_cols.Length; nCol++)
 				{
 					Rectangle rCol = rTableHdr;
@@ -917,9 +917,9 @@ namespace LayerView
 						g.DrawString(SessionsPanelCols.GetDescription(this.m_cols[nCol]), fontSm, new SolidBrush(Color.Black), rCol, f);
 					rCol.X -= 5;
 					rCol.Width += 10;
-					g.FillRectangle(U.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { U.c(0xFFFFFFFF), U.c(0xFFFFFFFF), U.c(0xFFFCFCFD), U.c(0xFFFBFCFC) }), new Rectangle(rCol.X + rCol.Width - 2, rCol.Y, 1, rCol.Height));
-					g.FillRectangle(U.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { U.c(0xFFF2F2F2), U.c(0xFFEFEFEF), U.c(0xFFE7E8EA), U.c(0xFFDEDFE1) }), new Rectangle(rCol.X + rCol.Width - 1, rCol.Y, 1, rCol.Height));
-					g.FillRectangle(U.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { U.c(0xFFFFFFFF), U.c(0xFFFFFFFF), U.c(0xFFFBFBFC), U.c(0xFFF7F8F9) }), new Rectangle(rCol.X + rCol.Width, rCol.Y, 1, rCol.Height));
+					g.FillRectangle(LayerUtilities.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFFCFCFD), LayerUtilities.ToColour(0xFFFBFCFC) }), new Rectangle(rCol.X + rCol.Width - 2, rCol.Y, 1, rCol.Height));
+					g.FillRectangle(LayerUtilities.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { LayerUtilities.ToColour(0xFFF2F2F2), LayerUtilities.ToColour(0xFFEFEFEF), LayerUtilities.ToColour(0xFFE7E8EA), LayerUtilities.ToColour(0xFFDEDFE1) }), new Rectangle(rCol.X + rCol.Width - 1, rCol.Y, 1, rCol.Height));
+					g.FillRectangle(LayerUtilities.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFFBFBFC), LayerUtilities.ToColour(0xFFF7F8F9) }), new Rectangle(rCol.X + rCol.Width, rCol.Y, 1, rCol.Height));
 					// Grip is 8 px wide centred on the column's right edge, with high priority so
 					// it beats row regions beneath.
 					this.AddHitRegion(new Rectangle(rCol.X + rCol.Width - 4, 0, 8, nTableRowHeight), new MyUserControl.HitRegion("colsize", nCol, 10000, Cursors.VSplit));

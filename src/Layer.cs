@@ -89,7 +89,7 @@ namespace LayerView
         {
             // Reads from this layer's start to the end of the whole packet, so any following
             // layers' bytes are included.
-            get { return U.ToString(GetBytesAt(0, (uint)(m_packet.Length - m_nPos))); }
+            get { return LayerUtilities.ToString(GetBytesAt(0, (uint)(m_packet.Length - m_nPos))); }
         }
 
         /************************
@@ -158,7 +158,7 @@ namespace LayerView
         {
             // Positions here are in bits while m_nPos is in bytes, so the layer start is scaled by
             // 8. For example, layer at byte 14 and nPos 4 reads from bit 116 of the packet.
-            return U.GetUIntAt(m_packet, m_nPos * 8 + nPos, nBits);
+            return LayerUtilities.GetUIntAt(m_packet, m_nPos * 8 + nPos, nBits);
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace LayerView
         /// <returns>the number at nPos and of length nBits</returns>
         protected ulong GetULongAt(uint nPos, uint nBits)
         {
-            return U.GetULongAt(m_packet, m_nPos * 8 + nPos, nBits);
+            return LayerUtilities.GetULongAt(m_packet, m_nPos * 8 + nPos, nBits);
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace LayerView
         protected byte[] GetBytesAt(uint nPos, uint nBytes)
         {
             // Unlike GetUIntAt, positions here are in bytes, so m_nPos is added unscaled.
-            return U.GetBytesAt(m_packet, m_nPos + nPos, nBytes);
+            return LayerUtilities.GetBytesAt(m_packet, m_nPos + nPos, nBytes);
         }
 
         /// <summary>

@@ -113,7 +113,7 @@ namespace LayerView
 
       m_lowLevelBorder = new MyUserControl();
       m_lowLevelBorder.BorderEdges = MyUserControl.Borders.BorderAll;
-      m_lowLevelBorder.BorderColour = U.c( (uint)0xffa0a0a0);
+      m_lowLevelBorder.BorderColour = LayerUtilities.ToColour( (uint)0xffa0a0a0);
       m_lowLevelBorder.Padding = new Padding(1);
       m_lowLevelBorder.Dock = DockStyle.Fill;
       m_lowLevelBorder.Controls.Add(this.m_lowLevel);
@@ -285,7 +285,7 @@ namespace LayerView
         {
           // Bytes that are not printable ASCII become '.', so the copied text is always one
           // character per byte.
-          strContents.Append(contents[i].IsAsciiChar() ? contents[i].ToAsciiChar() : '.');
+          strContents.Append(LayerUtilities.IsAsciiChar(contents[i], false) ? LayerUtilities.ToAsciiChar(contents[i]) : '.');
         }
         else
         {
@@ -448,10 +448,10 @@ namespace LayerView
       // The protocol column joins the layer 3 and layer 4 names. For example, "IPv4/ICMP", or just
       // the layer 3 name when there is no layer 4.
       string ipNames = ((layer3 == null ? "" : layer3.Name) + (layer4 == null ? "" : "/" + layer4.Name));
-      string srcDisplayIp = U.FormatIPHostName(srcIp, 
+      string srcDisplayIp = LayerUtilities.FormatIPHostName(srcIp, 
         (srcIp == null || !bRDNSEnabled) ? null : Boot.RDNSResolver.GetHostName(srcIp), 
         (DrawHostType)Settings.Default.LowLevelHostNameFormat);
-      string dstDisplayIp = U.FormatIPHostName(dstIp, 
+      string dstDisplayIp = LayerUtilities.FormatIPHostName(dstIp, 
         (dstIp == null || !bRDNSEnabled) ? null : Boot.RDNSResolver.GetHostName(dstIp), 
         (DrawHostType)Settings.Default.LowLevelHostNameFormat);
 

@@ -87,7 +87,7 @@ namespace LayerView {
         private string GetFromFile() {
             //first, try loading settings from file
             string sLVPFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "lvp.bin");
-            string sTrusted = U.ReadTextFile(sLVPFile);
+            string sTrusted = LayerUtilities.ReadTextFile(sLVPFile);
             if (sTrusted != null) {
                 sTrusted = KEY_FILE.Decrypt(sTrusted, "");
                 return sTrusted;
@@ -97,7 +97,7 @@ namespace LayerView {
 
         private void SaveToFile(String s) {
             string sLVPFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "lvp.bin");
-            U.WriteTextFile(sLVPFile, KEY_FILE.Encrypt(s));
+            LayerUtilities.WriteTextFile(sLVPFile, KEY_FILE.Encrypt(s));
         }
 
         private string GetFromAppSettings() {

@@ -264,11 +264,11 @@ namespace LayerView
             // The two middle stops sit almost together, which gives a sharp colour step a third of
             // the way down the header.
             float[] blends = { 0.0f, 0.333f, 0.334f, 1.0f };
-            Color cHeadFrom = U.c(0xfffefeff),
-                  cHeadTo = U.c(0xffe1e6f6),
-                  cHeadMid1 = U.c(0xffe5eaf5),
-                  cHeadMid2 = U.c(0xffd4dbed);
-            LinearGradientBrush lgbrushHead = U.getGradientBrush(pHeadFrom, pHeadTo, blends, new Color[] { cHeadFrom, cHeadMid1, cHeadMid2, cHeadTo });
+            Color cHeadFrom = LayerUtilities.ToColour(0xfffefeff),
+                  cHeadTo = LayerUtilities.ToColour(0xffe1e6f6),
+                  cHeadMid1 = LayerUtilities.ToColour(0xffe5eaf5),
+                  cHeadMid2 = LayerUtilities.ToColour(0xffd4dbed);
+            LinearGradientBrush lgbrushHead = LayerUtilities.getGradientBrush(pHeadFrom, pHeadTo, blends, new Color[] { cHeadFrom, cHeadMid1, cHeadMid2, cHeadTo });
 
             // Draw header surface
             g.FillRectangle(lgbrushHead, 0, 0, Width, nHeadHeight);

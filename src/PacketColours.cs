@@ -95,7 +95,7 @@ namespace LayerView
             {
                 // Each rule is stored as its name paired with its text form. Load reads back only
                 // the text form, and FromString rebuilds the rule from it.
-                r.Add(U.KeyValToString(rule.Name, rule.ToString()));
+                r.Add(LayerUtilities.KeyValToString(rule.Name, rule.ToString()));
             }
             lock (m_rules)
             {
@@ -124,15 +124,15 @@ namespace LayerView
             if (e == null)
             {
                 r.Add(new PacketColourRule("UDP Packets", new PacketFilter("udp"),
-                    U.c(0xFFF6F6FF), System.Drawing.Color.Black));
+                    LayerUtilities.ToColour(0xFFF6F6FF), System.Drawing.Color.Black));
                 r.Add(new PacketColourRule("TCP Packets", new PacketFilter("tcp"),
-                    U.c(0xFFF6FFF6), System.Drawing.Color.Black));
+                    LayerUtilities.ToColour(0xFFF6FFF6), System.Drawing.Color.Black));
             }
             else
             {
                 while (e.MoveNext())
                 {
-                    string[] kv = U.StringToKeyVal(e.Current);
+                    string[] kv = LayerUtilities.StringToKeyVal(e.Current);
                     // Entries that are broken or have no value part are skipped.
                     if (kv != null && kv.Length >= 2)
                     {

@@ -63,7 +63,7 @@ namespace LayerView
 				return false;
 			}
 			PacketDataField fld = (PacketDataField)obj;
-			return U.Equals(fld.m_displayName, m_displayName) && (fld.m_dataType == m_dataType) && U.Equals(fld.m_iname, m_iname);
+			return LayerUtilities.Equals(fld.m_displayName, m_displayName) && (fld.m_dataType == m_dataType) && LayerUtilities.Equals(fld.m_iname, m_iname);
 		}
 
 		/**

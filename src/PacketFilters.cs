@@ -56,7 +56,7 @@ namespace LayerView
             List<string> allFilters = new List<string>();
             foreach (PacketFilter pf in m_filters)
             {
-                allFilters.Add(U.KeyValToString(pf.FilterName, pf.FilterExpression));
+                allFilters.Add(LayerUtilities.KeyValToString(pf.FilterName, pf.FilterExpression));
             }
             // The settings collection is rebuilt under a lock on the list object. Save only
             // changes the in-memory settings and does not persist them.
@@ -81,7 +81,7 @@ namespace LayerView
             {
                 // Each entry stores the name as the key and the expression as the value;
                 // PacketFilter takes them in the reverse order.
-                string [] kv = U.StringToKeyVal(enumStored.Current);
+                string [] kv = LayerUtilities.StringToKeyVal(enumStored.Current);
 
                 // Entries that do not split into a key and value are dropped without warning.
                 if (kv != null && kv.Length >= 2)

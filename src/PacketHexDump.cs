@@ -48,7 +48,7 @@ namespace LayerView
         private void Init()
         {
             this.BorderEdges = Borders.BorderAll;
-            this.BorderColour = U.c(0xFFA0A0A0);
+            this.BorderColour = LayerUtilities.ToColour(0xFFA0A0A0);
 
             m_vScroll.LargeChange = Height;
             m_vScroll.SmallChange = 5;
@@ -134,7 +134,7 @@ namespace LayerView
             {
                 StringBuilder sb = new StringBuilder();
                 for (int k = nStart; m_packet != null && m_packet.Contents != null && k <= Math.Min(m_packet.Contents.Length - 1, nEnd); k++)
-                    sb.Append((U.IsAsciiChar(m_packet.Contents[k])) ? U.ToAsciiChar(m_packet.Contents[k]) : '.');
+                    sb.Append((LayerUtilities.IsAsciiChar(m_packet.Contents[k], false)) ? LayerUtilities.ToAsciiChar(m_packet.Contents[k]) : '.');
                 if (sb.Length > 0) Clipboard.SetText(sb.ToString());
             }
         }
@@ -340,7 +340,7 @@ namespace LayerView
 
                     // Bit of the text that makes the physical hexdump area
                     g.DrawString(String.Format("{0:X2}", 
-                        (U.IsAsciiChar(aData[i], false)) ? U.ToAsciiChar(aData[i]) : '.'),
+                        (LayerUtilities.IsAsciiChar(aData[i], false)) ? LayerUtilities.ToAsciiChar(aData[i]) : '.'),
                         bBold ? fBold : f,
                         new SolidBrush(bBold ? Color.Red : Color.Black),
                         pText);

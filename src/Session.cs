@@ -137,10 +137,10 @@ namespace LayerView
 
                 // The text test covers only the cut first line, so binary bytes after a line break
                 // do not matter.
-                bool bIsAscii = U.IsAscii(by, 0, nMaxLength);
+                bool bIsAscii = LayerUtilities.IsAscii(by, 0, nMaxLength);
 
                 if (bIsAscii)
-                    return U.ToString(by, 0, nMaxLength);
+                    return LayerUtilities.ToString(by, 0, nMaxLength);
                 else
                     return "<Binary Data>";
             }

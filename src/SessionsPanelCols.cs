@@ -44,9 +44,9 @@ namespace LayerView
 		    string remoteName = (remoteAddress == null || !usingReverseDNSMode) ? null : Boot.RDNSResolver.GetHostName(remoteAddress);
 			
             if ("localip".Equals(col))
-                return U.FormatIPHostName(s.LocalAddress, hostName, (DrawHostType)Properties.Settings.Default.ConversationsHostNameFormat);
+                return LayerUtilities.FormatIPHostName(s.LocalAddress, hostName, (DrawHostType)Properties.Settings.Default.ConversationsHostNameFormat);
             else if ("remoteip".Equals(col))
-                return U.FormatIPHostName(s.RemoteAddress, remoteName, (DrawHostType)Properties.Settings.Default.ConversationsHostNameFormat);
+                return LayerUtilities.FormatIPHostName(s.RemoteAddress, remoteName, (DrawHostType)Properties.Settings.Default.ConversationsHostNameFormat);
             else if ("localport".Equals(col)) {
                 // A negative port means none is known and is shown as "-"; zero and above print as
                 // the number.

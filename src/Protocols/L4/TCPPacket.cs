@@ -157,8 +157,8 @@ namespace LayerView.Protocols.L4
 					int index2 = Math.Min(index+leng, b.Length);
 					for (int index3=index+2; index3+8<=index2; index3+=8)
 					{
-						uint _start = U.ToUint(b, index3, 4);
-						uint _end = U.ToUint(b, index3+4, 8);
+						uint _start = LayerUtilities.ToUint(b, index3, 4);
+						uint _end = LayerUtilities.ToUint(b, index3+4, 8);
 						start.Add(_start);
 						end.Add(_end);
 					}

@@ -40,7 +40,7 @@ namespace LayerView.Protocols.L5
         {
             if (by != null && nLen != 0)
             {
-                return U.ToFirstLineString(by, 4096);
+                return LayerUtilities.ToFirstLineString(by, 4096);
             }
             return "<No Data>";
         }
@@ -64,7 +64,7 @@ namespace LayerView.Protocols.L5
             List<PacketDataValue> valList = new List<PacketDataValue>();
             uint nQueryCount = 0;
             uint nResponseCount = 0;
-            string sData = by == null ? null : U.ToString(by, nStart, nLen);
+            string sData = by == null ? null : LayerUtilities.ToString(by, nStart, nLen);
             // The tokenizer returns the delimiters as tokens, so a bare "\r\n" token marks a line
             // break and real lines arrive between them.
             StringTokenizer stLines = new StringTokenizer(sData, "**\r\n", true);
@@ -95,7 +95,7 @@ namespace LayerView.Protocols.L5
                             // The text after "HTTP/" must parse to a positive number; "HTTP/1.1"
                             // gives 1.1, while unparsable text falls back to 0 and the line is
                             // dropped.
-                            float fVer = U.ParseFloat(sVersionStr.Substring(5), 0);
+                            float fVer = LayerUtilities.ParseFloat(sVersionStr.Substring(5), 0);
                             if (fVer > 0)
                             {
                                 // The index pair starts with the message count, so values from the
@@ -111,12 +111,12 @@ namespace LayerView.Protocols.L5
                     }
                     else if (sVerb.StartsWith("HTTP/"))
                     {
-                        float fVer = U.ParseFloat(sVerb.Substring(5), 0);
+                        float fVer = LayerUtilities.ParseFloat(sVerb.Substring(5), 0);
                         if (fVer > 0)
                         {
                             // Anything that does not parse to a positive code falls back to 0 and
                             // drops the whole response.
-                            int nRespCode = U.ParseInt(st.GetNextToken(), 0);
+                            int nRespCode = LayerUtilities.ParseInt(st.GetNextToken(), 0);
                             if (nRespCode > 0)
                             {
                                 valList.Add(new PacketDataValue("response.httpver", fVer, -1, -1, new uint[] { nResponseCount, 0 }));

@@ -50,7 +50,7 @@ namespace LayerView.Protocols.L5
         {
             if (by != null && nLen != 0)
             {
-                return U.ToFirstLineString(by, 4096);
+                return LayerUtilities.ToFirstLineString(by, 4096);
             }
             else
             {
@@ -136,7 +136,7 @@ namespace LayerView.Protocols.L5
             {
                 // Downstream data is walked one character at a time, with p tracking the absolute
                 // byte offset of text[0] so that field positions match the buffer.
-                string text = U.ToString(by, nStart, nLen);
+                string text = LayerUtilities.ToString(by, nStart, nLen);
                 string res = "";
                 int nResStart = 0;
                 int p = nStart;
