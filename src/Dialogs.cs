@@ -24,7 +24,10 @@ namespace LayerView
     {
         NOTHING,
         IPCONFIG,
-        SYSINFO
+        SYSINFO,
+        LV_ERROR_LOG = 4,
+        WINDOWS_MESSAGES = 8,
+        NETWORK_ADAPTERS = 16
     }
 
     internal delegate void UpdateResultsDelegate();

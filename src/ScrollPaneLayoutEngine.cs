@@ -7,14 +7,14 @@ namespace LayerView
 {
           /// <summary>
           /// Stacks undocked child controls top to bottom at their minimum heights, stretching each
-          /// to the client width, when LayoutStyle is NON_RESIZING_ONLY; other styles fall back to
+          /// to the client width, when LayoutStyle is LAYOUT_SCROLLPANE; other styles fall back to
           /// the default engine.
           /// </summary>
           class ScrollPaneLayoutEngine : LayoutEngine
           {
               public override bool Layout(object container, LayoutEventArgs layoutEventArgs)
               {
-                if (m_layoutStyle == LayoutStyle.NON_RESIZING_ONLY)
+                if (m_layoutStyle == LayoutStyle.LAYOUT_SCROLLPANE)
                 {
                   System.Windows.Forms.Control c = (System.Windows.Forms.Control) container;
                   Rectangle contRect = c.ClientRectangle;
