@@ -136,7 +136,9 @@ namespace LayerView
                     // Entries that are broken or have no value part are skipped.
                     if (kv != null && kv.Length >= 2)
                     {
-                        r.Add(PacketColourRule.FromString(kv[1]));
+                        PacketColourRule rule = PacketColourRule.FromString(kv[1]);
+                        if (rule != null)
+                            r.Add(rule);
                     }
                 }
             }

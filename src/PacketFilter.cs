@@ -143,7 +143,7 @@ namespace LayerView
 			// higher precedence because they are more specific.
 			if (iStartOfBracket < 0 || iEndOfBracket < iStartOfBracket)
 			{
-				if (iEndOfBracket >= 0)
+				if (text.IndexOf(")") >= 0)
 				{
 					throw (new FilterExpressionException("Bracket mismatch"));
 				}
