@@ -53,9 +53,13 @@ namespace LayerView
         {
             if (m_thread == null)
                 return;
-            m_bRunning = false;
-            m_thread.Join();
+            Thread thread = m_thread;
             m_thread = null;
+            m_bRunning = false;
+            // The capture thread may be waiting in Invoke for this (UI) thread to update the views,
+            // so messages keep running until it ends.
+            while (!thread.Join(20))
+                Application.DoEvents();
             m_driver.CloseDriver();
             m_driver = null;
             m_appPanel.SetSniffing(false);
