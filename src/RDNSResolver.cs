@@ -41,6 +41,9 @@ namespace LayerView
             try
             {
                 name = Dns.GetHostEntry(IPAddress.Parse(ip)).HostName;
+                // Mono gives back the address itself when it has no name.
+                if (name == ip)
+                    name = "-";
             }
             catch (Exception)
             {
