@@ -51,7 +51,7 @@ namespace LayerView
                     m_text.Text = "Searching for updates...";
                     break;
                 case AutoUpdateDialogState.Found:
-                    m_text.Text = "A new version of " + Boot.AppName + " is available: version " + FormatVersion(m_keys["ver"]) +
+                    m_text.Text = "A new version of " + Boot.AppName + " is available: version " + Boot.ToVersionString(uint.Parse(m_keys["ver"], System.Globalization.NumberStyles.HexNumber)) +
                                   ".\n\nYou have version " + Boot.AppVersion + ".";
                     break;
                 default:
@@ -60,16 +60,6 @@ namespace LayerView
             }
             m_download.Visible = state == AutoUpdateDialogState.Found;
             m_ignore.Visible = state == AutoUpdateDialogState.Found;
-        }
-
-        /// <summary>
-        /// The "ver" key is hex in the form of Boot.AppVersionInt; it is shown as Boot.AppVersion
-        /// shows that.
-        /// </summary>
-        private static string FormatVersion(string ver)
-        {
-            uint nV = uint.Parse(ver, System.Globalization.NumberStyles.HexNumber);
-            return string.Format("{0:D}.{1:D2}.{2:D4}", nV >> 24, (nV >> 16) & 0xFF, nV & 0xFFFF);
         }
 
         private void OnClickDownload(object sender, EventArgs e)

@@ -37,7 +37,7 @@ namespace LayerView
 		/// Minor is padded to two digits and build to four, so the value above formats as
 		/// "1.11.1003".
 		/// </summary>
-		private static string ToVersionString(uint nV)
+		internal static string ToVersionString(uint nV)
 		{
             return string.Format("{0:D}.{1:D2}.{2:D4}", nV >> 24, (nV >> 16) & 0xFF, nV & 0xFFFF);
 		}
