@@ -463,7 +463,14 @@ namespace LayerView
 
       public static void GoWebPage(String page)
       {
-        Process.Start(new ProcessStartInfo(page));
+        try
+        {
+          Process.Start(new ProcessStartInfo(page));
+        }
+        catch (Exception)
+        {
+          System.Windows.Forms.MessageBox.Show("Please visit:\n\n" + page, Boot.AppName);
+        }
       }
 
       /// <summary>
