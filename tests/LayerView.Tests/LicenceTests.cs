@@ -58,6 +58,7 @@ namespace LayerView.Tests
             Assert.False(LicenseKey.IsValid("LV-0001-no-signature"));
             Assert.False(LicenseKey.IsValid("LV;X=" + new string('0', 31)));
             Assert.False(LicenseKey.IsValid("LV;X=" + new string('0', 31) + "1"));
+            Assert.False(LicenseKey.IsValid("LV;N=Test User;X=1234567890123456789012345678901signature-not-hex"));
         }
 
         [Fact]
