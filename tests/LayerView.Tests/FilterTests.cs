@@ -139,6 +139,19 @@ namespace LayerView.Tests
             Assert.Empty(Boot.PacketFilters.GetPacketFiltersArray());
         }
 
+        [Fact]
+        public void AUdpFieldPickedInTheBuilderJoinsTheRule()
+        {
+            FilterRuleDialog dialog = NewFilterDialog();
+            dialog.FilterText = "tcp";
+            TreeView fields = Field<TreeView>(dialog, "m_fields");
+            fields.SelectedNode = fields.Nodes.Cast<TreeNode>().Single(n => n.Text == "UDP").Nodes.Cast<TreeNode>().Single(n => n.Text == "Dst Port");
+            Field<ComboBox>(dialog, "m_operator").SelectedIndex = 0;
+            Field<TextBox>(dialog, "m_value").Text = "53";
+            typeof(FilterRuleDialog).GetMethod("DoAddTerm", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, null);
+            Assert.Equal("tcp and udp.dstport=53", dialog.FilterText);
+        }
+
         static PacketColourRule Rule(string name, string expression, Color background)
         {
             return new PacketColourRule(name, new PacketFilter(expression), background, Color.FromArgb(128, 1, 2, 3));

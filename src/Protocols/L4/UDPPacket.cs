@@ -18,6 +18,11 @@ namespace LayerView.Protocols.L4
             return new UDPPacket(ref packet, nPos, nLen);
         }
 
+        public UDPPacket()
+            : base()
+        {
+        }
+
         private UDPPacket(ref byte[] packet, uint nPos, uint nLen)
             : base(ref packet, nPos, nLen)
         {
