@@ -134,5 +134,28 @@ namespace LayerView.Tests
             Assert.Equal("client", Value(command, "helo"));
             Assert.Equal("<a@b>", Value(command, "mailfrom"));
         }
+
+        [Fact]
+        public void ADhcpPacketShowsItsHeaderFieldsAtTheirBytes()
+        {
+            byte[] dhcp = new byte[244];
+            dhcp[0] = 1; dhcp[1] = 1; dhcp[2] = 6;
+            TestSupport.Ip("10.0.0.9").CopyTo(dhcp, 24);
+            TestSupport.MacA.CopyTo(dhcp, 28);
+            new byte[] { 0x63, 0x82, 0x53, 0x63, 53, 1, 1, 255 }.CopyTo(dhcp, 236);
+            byte[] frame = TestSupport.IPv4("0.0.0.0", "255.255.255.255", 17,
+                new byte[] { 0, 68, 0, 67, 0, 252, 0, 0 }.Concat(dhcp).ToArray());
+            Layer5Packet l5 = Load(frame).GetPacket(1).GetLayer5Packet();
+
+            Assert.Equal("DHCP", l5.Name);
+            string[] shown = l5.GetAllDataFields().Select(f => f.IName).ToArray();
+            Assert.All(l5.DataValues, v => Assert.Contains(v.Field, shown));
+            PacketDataValue giaddr = l5.DataValues.First(v => v.Field == "giaddr"), chaddr = l5.DataValues.First(v => v.Field == "chaddr");
+            int start = frame.Length - dhcp.Length;
+            Assert.Equal("10.0.0.9", giaddr.Value);
+            Assert.Equal((start + 24) * 8, giaddr.BitFrom);
+            Assert.Equal("00-11-22-33-44-55", chaddr.Value);
+            Assert.Equal((start + 28) * 8, chaddr.BitFrom);
+        }
     }
 }

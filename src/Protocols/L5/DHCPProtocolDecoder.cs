@@ -104,7 +104,7 @@ namespace LayerView.Protocols.L5
         public override void Decode(byte[] by, int nStart, int nLen, Direction dir, out PacketDataField[] fields, out PacketDataValue[] values)
         {
             List<PacketDataValue> olValues = new List<PacketDataValue>();
-            List<PacketDataField> olFields = new List<PacketDataField>();
+            List<PacketDataField> olFields = new List<PacketDataField>(GetAllDataFields());
             uint lOp = LayerUtilities.GetUIntAt(by, (uint)(nStart * 8), 8);
             uint lHWType = LayerUtilities.GetUIntAt(by, (uint)(nStart * 8 + 8), 8);
             uint lHWLen = LayerUtilities.GetUIntAt(by, (uint)(nStart * 8 + 16), 8);
@@ -124,8 +124,8 @@ namespace LayerView.Protocols.L5
             olValues.Add(new PacketDataValue("ciaddr", Protocol.ToIPv4Address(LayerUtilities.GetBytesAt(by, (uint)(nStart + 12), 4)), nStart * 8 + 96, 32));
             olValues.Add(new PacketDataValue("yiaddr", Protocol.ToIPv4Address(LayerUtilities.GetBytesAt(by, (uint)(nStart + 16), 4)), nStart * 8 + 128, 32));
             olValues.Add(new PacketDataValue("siaddr", Protocol.ToIPv4Address(LayerUtilities.GetBytesAt(by, (uint)(nStart + 20), 4)), nStart * 8 + 160, 32));
-            olValues.Add(new PacketDataValue("giaddr", Protocol.ToIPv4Address(LayerUtilities.GetBytesAt(by, (uint)(nStart + 24), 4)), nStart * 8 + 196, 32));
-            olValues.Add(new PacketDataValue("chaddr", Protocol.ToMACAddress(LayerUtilities.GetBytesAt(by, (uint)(nStart + 28), lHWLen)), nStart * 8 + 228, (int)lHWLen * 8));
+            olValues.Add(new PacketDataValue("giaddr", Protocol.ToIPv4Address(LayerUtilities.GetBytesAt(by, (uint)(nStart + 24), 4)), nStart * 8 + 192, 32));
+            olValues.Add(new PacketDataValue("chaddr", Protocol.ToMACAddress(LayerUtilities.GetBytesAt(by, (uint)(nStart + 28), lHWLen)), nStart * 8 + 224, (int)lHWLen * 8));
             olValues.Add(new PacketDataValue("sname", sServer.Length == 0 ? "-" : sServer, nStart * 8 + 352, 512));
             olValues.Add(new PacketDataValue("file", sFile.Length == 0 ? "-" : sFile, nStart * 8 + 864, 1024));
             olValues.Add(new PacketDataValue("options.magic", lMagic, nStart * 8 + 1888, 32, new uint[2], "" + lMagic + " (" + (lMagic == 0x63825363 ? "correct" : "incorrect") + ")"));
