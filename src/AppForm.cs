@@ -354,6 +354,7 @@ namespace LayerView
 
 				m_updateDialog=new AutoUpdateDialog();
 				m_updateDialog.ShowDialog();
+				m_updateDialog.Dispose();
 				m_updateDialog=null;
 			}
 		}
@@ -395,7 +396,8 @@ namespace LayerView
             // if the driver is not installed, offer to install it
             if (!LayerViewDriverInstaller.IsDriverInstalled())
             {
-                new DriverInstallDialog().ShowDialog();
+                using (DriverInstallDialog dialog = new DriverInstallDialog())
+                    dialog.ShowDialog();
             }
             
             // do license stuff

@@ -265,9 +265,11 @@ namespace LayerView
             }
             catch(Exception x)
             {
-                // Any failure while reading only goes to the console, and the shown dump is not
-                // replaced.
+                // Any failure while reading goes to the console and is told to the user, and the
+                // shown dump is not replaced.
                 Console.Write(x.StackTrace);
+                MessageBox.Show("Open file failed - the file could not be read as a PCAP trace", Boot.AppName,
+                    MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
         public void DoFileSave()
@@ -317,6 +319,7 @@ namespace LayerView
             {
                 m_packetColours         = new PacketColoursDialog();
                 m_packetColours.ShowDialog();
+                m_packetColours.Dispose();
                 m_packetColours         = null;
             }
         }
@@ -329,6 +332,7 @@ namespace LayerView
                 {
                     SetFilter(new PacketFilter(m_createPacketFilter.FilterText));
                 }
+                m_createPacketFilter.Dispose();
                 m_createPacketFilter    = null;
             }
         }
@@ -338,6 +342,7 @@ namespace LayerView
             {
                 m_packetFilters         = new FilterRulesDialog(this);
                 m_packetFilters.ShowDialog();
+                m_packetFilters.Dispose();
                 m_packetFilters         = null;
             }
         }

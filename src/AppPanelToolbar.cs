@@ -200,10 +200,12 @@ namespace LayerView {
 			Point p4 = new Point(blayer/2,heightToolbar+heightBlueTab);
 			float[] t2 = new float[]{ 0f, 0.5f, 0.51f, 1f };
 			Color[] c2 = new Color[] { LayerUtilities.ToColour(0xff4b90df), LayerUtilities.ToColour(0xff295591), LayerUtilities.ToColour(0xff183d76), LayerUtilities.ToColour(0xff325e9e)};
+			lgb.Dispose();
 			lgb = LayerUtilities.getGradientBrush(p3, p4, t2, c2);
 			// The path is filled after its outline is drawn, so the fill paints over the inner
 			// half of the border and shadow.
 			g.FillPath(lgb, path);
+			lgb.Dispose();
 			// Another page-tab for the filter toolbar bit
 			Point p5 = new Point(w-5,heightToolbar);
 			Point p6 = new Point(w-5,heightToolbar+heightBlueTab);
@@ -214,12 +216,15 @@ namespace LayerView {
 			// the left.
 			int x = blayer + bplace + lip;
 			g.FillRectangle(lgb, new Rectangle(x, heightToolbar+1, w-x, heightBlueTab-1));
-			g.DrawLine(new Pen(LayerUtilities.ToColour(0xffb4b4b4)), x, heightToolbar+2, x, heightToolbar+heightBlueTab);
-			g.DrawLine(new Pen(LayerUtilities.ToColour(0xfff4f7fc)), x+1, heightToolbar+2, x+1, heightToolbar+heightBlueTab);
+			lgb.Dispose();
+			using (Pen pen = new Pen(LayerUtilities.ToColour(0xffb4b4b4))) g.DrawLine(pen, x, heightToolbar+2, x, heightToolbar+heightBlueTab);
+			using (Pen pen = new Pen(LayerUtilities.ToColour(0xfff4f7fc))) g.DrawLine(pen, x+1, heightToolbar+2, x+1, heightToolbar+heightBlueTab);
+			bpen.Dispose();
+			path.Dispose();
 			DoLayoutToolbar(new Rectangle(x, 0, w-x, heightToolbar));
 
 			// Some labels
-			g.DrawString("Filter", Font, new SolidBrush(Color.White), new Point(x+5,heightToolbar+1+heightBlueTab/2-Font.Height/2));
+			g.DrawString("Filter", Font, Brushes.White, new Point(x+5,heightToolbar+1+heightBlueTab/2-Font.Height/2));
 			m_filterBox.Size = new Size(250, heightBlueTab-6);
 			// The width of "Filter#" rather than "Filter" leaves a one-character gap between the
 			// label and the box.
@@ -231,9 +236,9 @@ namespace LayerView {
 
 			// Also draw that stupid line
 			g.SmoothingMode = SmoothingMode.None;
-			g.FillRectangle(new SolidBrush(LayerUtilities.ToColour(0xff819ec4)), 0, heightToolbar + heightBlueTab, w, 1);
-			g.FillRectangle(new SolidBrush(LayerUtilities.ToColour(0xff484848)), 0, heightToolbar + heightBlueTab + 1, w, 1);
-			g.FillRectangle(new SolidBrush(LayerUtilities.ToColour(0xfff0f0f0)), 0, heightToolbar + heightBlueTab + 2, w, 3);
+			using (Brush b = new SolidBrush(LayerUtilities.ToColour(0xff819ec4))) g.FillRectangle(b, 0, heightToolbar + heightBlueTab, w, 1);
+			using (Brush b = new SolidBrush(LayerUtilities.ToColour(0xff484848))) g.FillRectangle(b, 0, heightToolbar + heightBlueTab + 1, w, 1);
+			using (Brush b = new SolidBrush(LayerUtilities.ToColour(0xfff0f0f0))) g.FillRectangle(b, 0, heightToolbar + heightBlueTab + 2, w, 3);
 		}
 
 		private void DoLayoutToolbar(Rectangle r) {

@@ -561,7 +561,7 @@ namespace LayerView
 			// regenerate draw infos
             lock (this.m_invalidDrawInfos)
             {
-                Dictionary<int, Session> dictSessions = this.m_dump.Sessions.AllSessions;
+                Dictionary<int, Session> dictSessions = this.m_dump == null ? null : this.m_dump.Sessions.AllSessions;
                 System.Collections.IEnumerator enumerator = dictSessions == null ? null : (System.Collections.IEnumerator)dictSessions.Keys.GetEnumerator();
                 int i = 0;
                 // In full-refresh mode every session in the dump is walked; otherwise only ids
@@ -805,8 +805,8 @@ namespace LayerView
 						Rectangle r = new Rectangle(0, nDrawTop, nAvailWidth, di.Height);
 						Rectangle rHdr = new Rectangle(0, nDrawTop, nAvailWidth, nTableHdrHt);
 						if (di.Selected)
-							g.FillRectangle(new SolidBrush(Color.FromKnownColor(KnownColor.Highlight)), r);
-						g.DrawRectangle(new Pen(Color.Black), r);
+							g.FillRectangle(SystemBrushes.Highlight, r);
+						g.DrawRectangle(Pens.Black, r);
 
 						// register hitregion for expanding/contracting and selecting
 						Packet p = null;
@@ -850,7 +850,7 @@ namespace LayerView
 								}
 
 								// draw col text
-								g.DrawString(SessionsPanelCols.GetText(this.m_cols[nCol], s), fontHdr, new SolidBrush(di.Selected ? Color.FromKnownColor(KnownColor.HighlightText) : Color.Black), rCol, f);
+								g.DrawString(SessionsPanelCols.GetText(this.m_cols[nCol], s), fontHdr, di.Selected ? SystemBrushes.HighlightText : Brushes.Black, rCol, f);
 							}
 						}
 						nDrawTop += nTableHdrHt;
@@ -864,7 +864,7 @@ namespace LayerView
 								bool bSubSelected = di.SubSelections != null && di.SubSelections.Contains(nRow);
 								rHdr = new Rectangle(50, nDrawTop, nAvailWidth, nRowHt);
 								if (bSubSelected && !di.Selected)
-									g.FillRectangle(new SolidBrush(Color.FromKnownColor(KnownColor.Highlight)), rHdr);
+									g.FillRectangle(SystemBrushes.Highlight, rHdr);
 								// hit region
 								Packet p1 = sstransfers[nRow].Packets != null && sstransfers[nRow].Packets.Count > 0 ? sstransfers[nRow].Packets[0] : null;
 								// Same client-coordinate conversion as the session hit region, so
@@ -873,7 +873,7 @@ namespace LayerView
 								this.AddHitRegion(rHRg, new LayerView.MyUserControl.HitRegion("sessiontransfer", new int[] { this.m_nOrder[nOrderPos], nRow,
                                     (int)(p1 == null ? uint.MaxValue : p1.Id) }, 40));
 								// draw the coltext
-								g.DrawString(sCols[nRow], this.Font, new SolidBrush((di.Selected || bSubSelected) ? Color.FromKnownColor(KnownColor.HighlightText) : Color.Black), rHdr, f);
+								g.DrawString(sCols[nRow], this.Font, (di.Selected || bSubSelected) ? SystemBrushes.HighlightText : Brushes.Black, rHdr, f);
 								nDrawTop += nRowHt;
 							}
 						}
@@ -904,9 +904,9 @@ namespace LayerView
 				// draw the table headers
 				g.TranslateTransform(0, (float)(nScroll - nTableRowHeight));
 				Rectangle rTableHdr = new Rectangle(0, 0, nAvailWidth - 1, nTableRowHeight - 1);
-				g.FillRectangle(LayerUtilities.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFF7F8FA), LayerUtilities.ToColour(0xFFF1F2F4) }), rTableHdr);
-				g.DrawLine(new Pen(LayerUtilities.ToColour(0xFFD5D5D5)), rTableHdr.X, rTableHdr.Y + rTableHdr.Height, rTableHdr.X + rTableHdr.Width, rTableHdr.Y + rTableHdr.Height);
-				g.DrawLine(new Pen(LayerUtilities.ToColour(0xFFFBFBFB)), rTableHdr.X, rTableHdr.Y + rTableHdr.Height + 1, rTableHdr.X + rTableHdr.Width, rTableHdr.Y + rTableHdr.Height + 1);
+				using (Brush b = LayerUtilities.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFF7F8FA), LayerUtilities.ToColour(0xFFF1F2F4) })) g.FillRectangle(b, rTableHdr);
+				using (Pen pen = new Pen(LayerUtilities.ToColour(0xFFD5D5D5))) g.DrawLine(pen, rTableHdr.X, rTableHdr.Y + rTableHdr.Height, rTableHdr.X + rTableHdr.Width, rTableHdr.Y + rTableHdr.Height);
+				using (Pen pen = new Pen(LayerUtilities.ToColour(0xFFFBFBFB))) g.DrawLine(pen, rTableHdr.X, rTableHdr.Y + rTableHdr.Height + 1, rTableHdr.X + rTableHdr.Width, rTableHdr.Y + rTableHdr.Height + 1);
 				for (int nCol = 0; nCol < this.m_cols.Length; nCol++)
 				{
 					Rectangle rCol = rTableHdr;
@@ -914,16 +914,19 @@ namespace LayerView
 					rCol.X += 5;
 					rCol.Width -= 10;
 					if (rCol.Width > 0)
-						g.DrawString(SessionsPanelCols.GetDescription(this.m_cols[nCol]), fontSm, new SolidBrush(Color.Black), rCol, f);
+						g.DrawString(SessionsPanelCols.GetDescription(this.m_cols[nCol]), fontSm, Brushes.Black, rCol, f);
 					rCol.X -= 5;
 					rCol.Width += 10;
-					g.FillRectangle(LayerUtilities.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFFCFCFD), LayerUtilities.ToColour(0xFFFBFCFC) }), new Rectangle(rCol.X + rCol.Width - 2, rCol.Y, 1, rCol.Height));
-					g.FillRectangle(LayerUtilities.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { LayerUtilities.ToColour(0xFFF2F2F2), LayerUtilities.ToColour(0xFFEFEFEF), LayerUtilities.ToColour(0xFFE7E8EA), LayerUtilities.ToColour(0xFFDEDFE1) }), new Rectangle(rCol.X + rCol.Width - 1, rCol.Y, 1, rCol.Height));
-					g.FillRectangle(LayerUtilities.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFFBFBFC), LayerUtilities.ToColour(0xFFF7F8F9) }), new Rectangle(rCol.X + rCol.Width, rCol.Y, 1, rCol.Height));
+					using (Brush b = LayerUtilities.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFFCFCFD), LayerUtilities.ToColour(0xFFFBFCFC) })) g.FillRectangle(b, new Rectangle(rCol.X + rCol.Width - 2, rCol.Y, 1, rCol.Height));
+					using (Brush b = LayerUtilities.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { LayerUtilities.ToColour(0xFFF2F2F2), LayerUtilities.ToColour(0xFFEFEFEF), LayerUtilities.ToColour(0xFFE7E8EA), LayerUtilities.ToColour(0xFFDEDFE1) })) g.FillRectangle(b, new Rectangle(rCol.X + rCol.Width - 1, rCol.Y, 1, rCol.Height));
+					using (Brush b = LayerUtilities.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFFBFBFC), LayerUtilities.ToColour(0xFFF7F8F9) })) g.FillRectangle(b, new Rectangle(rCol.X + rCol.Width, rCol.Y, 1, rCol.Height));
 					// Grip is 8 px wide centred on the column's right edge, with high priority so
 					// it beats row regions beneath.
 					this.AddHitRegion(new Rectangle(rCol.X + rCol.Width - 4, 0, 8, nTableRowHeight), new MyUserControl.HitRegion("colsize", nCol, 10000, Cursors.VSplit));
 				}
+				fontHdr.Dispose();
+				fontSm.Dispose();
+				f.Dispose();
 			}
 		}
 

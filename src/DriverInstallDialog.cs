@@ -82,12 +82,12 @@ namespace LayerView
 
         private void SetStage(DriverInstallDialogStage stage)
         {
-            // The worker thread calls this too; Invoke runs it on the UI thread and blocks the
-            // worker until it is done.
+            // The worker thread calls this too; BeginInvoke queues it for the UI thread without
+            // waiting, so a Cancel that joins the worker is not blocked by it.
             if (this.InvokeRequired)
             {
                 SetStageDelegate d = new SetStageDelegate(this.SetStage);
-                this.Invoke(d, new object[] { stage });
+                this.BeginInvoke(d, new object[] { stage });
             }
             else
             {
@@ -142,17 +142,19 @@ namespace LayerView
                     }
                     else
                     {
-                        // Aborted
+                        // Aborted; a worker that Retry has already replaced leaves the stage alone
                         installer.Stop();
-                        SetStage(DriverInstallDialogStage.STAGE_FAILURE);
+                        if (m_thread == Thread.CurrentThread)
+                            SetStage(DriverInstallDialogStage.STAGE_FAILURE);
                     }
                 }
             }
             finally
             {
                 // Clearing the field lets a later StopThread skip the join once this worker has
-                // ended.
-                m_thread = null;
+                // ended; a newer worker started by Retry keeps its own reference.
+                if (m_thread == Thread.CurrentThread)
+                    m_thread = null;
             }
         }
     }

@@ -592,6 +592,7 @@ namespace LayerView
 				Boot.PacketFilters.PacketFiltersList.Add(new PacketFilter(FilterText, name));
 				Boot.PacketFilters.UpdateFilterList();
 			}
+			dlg.Dispose();
 		}
 
 		#endregion

@@ -231,14 +231,18 @@ namespace LayerView
             // If the user hit the escape key, no text row was added.  Delete the new ListViewItem.
             if (e.Label == null || "<Enter Filter Name>".Equals(e.Label))
             {
-                // Leaving the placeholder text unchanged counts the same as pressing Esc.
-                m_rulesListbox.Items.RemoveAt(e.Item);
+                // Leaving the placeholder text unchanged counts the same as pressing Esc. A saved
+                // row keeps its row and name.
+                if (e.Item >= m_filters.Count)
+                    m_rulesListbox.Items.RemoveAt(e.Item);
             }
             else
             {
-                // If the expression dialog is cancelled, the named row is removed so the rows stay
-                // in step with m_filters.
-                if (!EditFilter(e.Item))
+                // A saved row takes the typed name. If the expression dialog is cancelled, a new
+                // named row is removed so the rows stay in step with m_filters.
+                if (e.Item < m_filters.Count)
+                    m_filters[e.Item].FilterName = e.Label;
+                if (!EditFilter(e.Item) && e.Item >= m_filters.Count)
                 {
                     m_rulesListbox.Items.RemoveAt(e.Item);
                 }

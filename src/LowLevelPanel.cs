@@ -379,7 +379,7 @@ namespace LayerView
         m_lowLevel.BeginUpdate();
 
         // If we have removed packets from the bottom, remove them from the UI.
-        if (nMinPacketId < m_nLowLevelMinPacketIdx)
+        if (nMinPacketId > m_nLowLevelMinPacketIdx)
         {
           // Remove all entries up to here.
           for (uint i = (uint)m_nLowLevelMinPacketIdx; i < nMinPacketId; i++)
@@ -420,9 +420,9 @@ namespace LayerView
 
     private ListViewItem GetListViewItem(Packet p)
     {
-      // A reverse-DNS lookup is made only when the packet's dump allows it. When it does not, a
-      // null host name is passed to the formatter.
-      bool bRDNSEnabled = (p.PacketDump != null && p.PacketDump.PermitRDNS);
+      // A reverse-DNS lookup is made only when the packet's dump allows it and the resolver
+      // exists. When it does not, a null host name is passed to the formatter.
+      bool bRDNSEnabled = (p.PacketDump != null && p.PacketDump.PermitRDNS && Boot.RDNSResolver != null);
 
       // reference the layer 2 packet
       Layer2Packet layer2 = p.Layer2Packet;
@@ -459,13 +459,19 @@ namespace LayerView
         new string[] { "" + frameId, new DateTime(p.MsTime).ToString("HH:mm:ss.fff"), 
           ipNames, srcMac, dstMac, 
           srcDisplayIp, dstDisplayIp, srcPort, dstPort});
-      // This Tag is what every handler here casts back to a uint packet Id.
+      // This Tag is what every handler here casts back to a uint packet Id. The Name is the key
+      // RefreshList removes the row of a dropped packet by.
       item.Tag = p.Id;
+      item.Name = "" + p.Id;
 
+      // Without the colour service the row keeps the list's own colours.
       Color colCell, colText;
-      Boot.PacketColours.GetColoursFor(p, out colCell, out colText);
-      item.BackColor = colCell;
-      item.ForeColor = colText;
+      if (Boot.PacketColours != null)
+      {
+        Boot.PacketColours.GetColoursFor(p, out colCell, out colText);
+        item.BackColor = colCell;
+        item.ForeColor = colText;
+      }
 
       return item;
     }

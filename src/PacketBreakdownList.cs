@@ -290,8 +290,10 @@ namespace LayerView
                 nTextLeft = Math.Max(m_icon.Width + 8, 20);
             }
             g.DrawString(sDisplayString, fb,
-                new SolidBrush(bIsErrorLayer ? Color.Gray : Color.Black), 
+                bIsErrorLayer ? Brushes.Gray : Brushes.Black, 
                 new Point(nTextLeft, HEAD_LEFT_PADDING));
+            lgbrushHead.Dispose();
+            fb.Dispose();
 
             // Close button
             if (m_close != null)
@@ -327,7 +329,7 @@ namespace LayerView
             }
             protected override void OnPaint(PaintEventArgs e)
             {
-                e.Graphics.FillRectangle(new SolidBrush(Color.Blue), new Rectangle(0, 0, this.Width, this.Height));
+                e.Graphics.FillRectangle(Brushes.Blue, new Rectangle(0, 0, this.Width, this.Height));
             }
         }
         #endregion

@@ -270,7 +270,7 @@ namespace LayerView
             Graphics g = e.Graphics;
 
             // Clear background
-            g.FillRectangle(new SolidBrush(Color.White), new Rectangle(0, 0, nWidth + m_vScroll.Width, nHeight));
+            g.FillRectangle(Brushes.White, new Rectangle(0, 0, nWidth + m_vScroll.Width, nHeight));
 
             // Setup fonts and such
             Font f = new Font(FontFamily.GenericMonospace, 9.0f);
@@ -317,7 +317,7 @@ namespace LayerView
                         && i >= Math.Min(m_nHexSelectStart, m_nHexSelectEnd)
                         && i <= Math.Max(m_nHexSelectStart, m_nHexSelectEnd))
                     {
-                        g.FillRectangle(new SolidBrush(Color.LightBlue),
+                        g.FillRectangle(Brushes.LightBlue,
                             new Rectangle(pHex,
                             new Size(nCharWidth * 2 + nHexTextGap, nCharHeight + 2)));
                     }
@@ -325,7 +325,7 @@ namespace LayerView
                         && i >= Math.Min(m_nTextSelectStart, m_nTextSelectEnd)
                         && i <= Math.Max(m_nTextSelectStart, m_nTextSelectEnd))
                     {
-                        g.FillRectangle(new SolidBrush(Color.LightBlue),
+                        g.FillRectangle(Brushes.LightBlue,
                             new Rectangle(pText,
                             new Size(nCharWidth + 3, nCharHeight + 2)));
                     }
@@ -335,19 +335,19 @@ namespace LayerView
                         && i * 8 < m_nBitHighlightStart + m_nBitHighlightLen;
                     g.DrawString(String.Format("{0:X2}", (int)aData[i]),
                         bBold ? fBold : f,
-                        new SolidBrush(bBold ? Color.Red : Color.Black),
+                        bBold ? Brushes.Red : Brushes.Black,
                         pHex);
 
                     // Bit of the text that makes the physical hexdump area
                     g.DrawString(String.Format("{0:X2}", 
                         (LayerUtilities.IsAsciiChar(aData[i], false)) ? LayerUtilities.ToAsciiChar(aData[i]) : '.'),
                         bBold ? fBold : f,
-                        new SolidBrush(bBold ? Color.Red : Color.Black),
+                        bBold ? Brushes.Red : Brushes.Black,
                         pText);
                 }
 
                 // Draw a delineating line
-                g.DrawLine(new Pen(Color.LightGray), nHexAreaLeft,
+                g.DrawLine(Pens.LightGray, nHexAreaLeft,
                     m_nScrollPos, nHexAreaLeft, nHeight + m_nScrollPos);
 
                 // Calculate the rectangle which the entire data occupies
@@ -378,9 +378,11 @@ namespace LayerView
             {
                 string sMsg = "Select a packet to view its contents";
                 int nMsgWidth = (int)g.MeasureString(sMsg, f).Width;
-                g.DrawString(sMsg, f, new SolidBrush(Color.Black),
+                g.DrawString(sMsg, f, Brushes.Black,
                     new Point(nWidth / 2 - nMsgWidth / 2, 30));
             }
+            f.Dispose();
+            fBold.Dispose();
         }
 
         public void SetPacket(Packet p)
