@@ -124,7 +124,7 @@ namespace LayerView
               for (int i=0; i<Math.Min(by.Length, nMax); i++)
                 if (by[i] == 10 || by[i] == 13)
                   return ToString(by, 0, i, false);
-              return ToString(by, 0, Math.Min(by.Length, nMax));
+              return ToString(by, 0, Math.Min(by.Length, nMax), false);
             }
 
             public static String ToString(byte[] by)
@@ -220,9 +220,8 @@ namespace LayerView
 
             public static bool IsAscii(byte[] by, int nStart, int nCount)
             {
-              // The bound is Math.Min(by.Length, nCount), not nStart + nCount, so nCount acts as
-              // an end index.
-              for (int i=nStart; i<Math.Min(by.Length, nCount); i++)
+              // Checks nCount bytes from nStart, stopping at the end of the buffer.
+              for (int i=nStart; i<Math.Min(by.Length, nStart + nCount); i++)
                 if (!IsAsciiChar(by[i], true))
                   return false;
               return true;
@@ -474,16 +473,16 @@ namespace LayerView
       }
 
       /// <summary>
-      /// Letters, digits, '.' and '-' pass through and everything else becomes %XX of the UTF-16
-      /// code unit, so chars above 0xFF give more than two hex digits.
+      /// ASCII letters, digits, '.' and '-' pass through and every other UTF-8 byte becomes %XX.
       /// </summary>
       public static String UrlEncode(String s)
       {
         StringBuilder sb = s == null ? null : new StringBuilder();
-        for (int i=0; s != null && i<s.Length; i++)
+        byte[] by = s == null ? null : Encoding.UTF8.GetBytes(s);
+        for (int i=0; by != null && i<by.Length; i++)
         {
-          char c = s[i];
-          sb.Append(char.IsLetterOrDigit(c) || c=='.' || c=='-' ? "" + c : String.Format("%{0:X2}", (int) c));
+          char c = (char) by[i];
+          sb.Append(c < 128 && (char.IsLetterOrDigit(c) || c=='.' || c=='-') ? "" + c : String.Format("%{0:X2}", (int) c));
         }
 
         return sb == null ? null : sb.ToString();

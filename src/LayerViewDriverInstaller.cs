@@ -78,7 +78,9 @@ namespace LayerView
           p.Kill();
         // The installer reports success with exit code 234, and StartDriver treats any other code
         // as failure.
-        return p.HasExited && p.ExitCode == 234;
+        bool bStarted = p.HasExited && p.ExitCode == 234;
+        p.Close();
+        return bStarted;
       }
       return false;
     }
@@ -110,8 +112,11 @@ namespace LayerView
     }
     private bool RunInstallDriverProcess(bool bInstall)
     {
-      // Only one installer process is tracked at a time, so any earlier one is killed first.
+      // Only one installer process is tracked at a time, so any earlier one is killed and
+      // released first.
       Stop();
+      if (m_process != null)
+        m_process.Close();
       // No arguments means install.
       m_process = GetInstallDriverProcess(bInstall ? "" : "-uninstall");
       return m_process != null;

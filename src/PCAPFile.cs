@@ -39,7 +39,7 @@ namespace LayerView
 			{
 				PacketDump dump = new PacketDump(null);
 				dump.PermitRDNS = bAllowRDNS;
-				inStream = new FileStream(m_filename, FileMode.Open);
+				inStream = new FileStream(m_filename, FileMode.Open, FileAccess.Read);
 				ReadHeader(inStream);
 				int nPackets = 0;
 				// Stops at end of file; in check mode also after the first packet.

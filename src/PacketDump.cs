@@ -185,8 +185,9 @@ namespace LayerView
             finally
             {
                 // Clears the field when the pass ends, so the next re-filter finds no thread left
-                // to join.
-                m_filterThread = null;
+                // to join; a newer pass started meanwhile keeps its own reference.
+                if (m_filterThread == Thread.CurrentThread)
+                    m_filterThread = null;
             }
         }
 
@@ -237,12 +238,12 @@ namespace LayerView
                 string dstAddress = l3 == null ? null : l3.GetDstAddress();
 
                 // Host names are only looked up for IPv4 packets, and only when lookups are
-                // allowed. The result is not used here.
-                if (srcAddress != null && m_bPermitRDNS)
+                // allowed and the resolver exists. The result is not used here.
+                if (srcAddress != null && m_bPermitRDNS && Boot.RDNSResolver != null)
                 {
                     Boot.RDNSResolver.GetHostName(srcAddress);
                 }
-                if (dstAddress != null && m_bPermitRDNS)
+                if (dstAddress != null && m_bPermitRDNS && Boot.RDNSResolver != null)
                 {
                     Boot.RDNSResolver.GetHostName(dstAddress);
                 }

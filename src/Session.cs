@@ -119,16 +119,16 @@ namespace LayerView
 
         public override string GetDescription(byte[] by, int nStart, int nLen, Direction dir)
         {
-            // Only the first line of the payload is shown. It always reads from index 0 of the
-            // array rather than nStart, takes at most 50 bytes, and stops at the first CR or LF.
+            // Only the first line of the payload is shown. It reads from nStart, takes at most 50
+            // of the nLen bytes, and stops at the first CR or LF.
             // For example, "GET / HTTP/1.1\r\n..." gives "GET / HTTP/1.1".
-            int nMaxLength = by != null ? Math.Min(by.Length, 50) : 0;
+            int nMaxLength = by != null ? Math.Min(nLen, 50) : 0;
 
             if (by != null)
             {
                 for (int i = 0; i < nMaxLength; i++)
                 {
-                    if (by[i] == '\r' || by[i] == '\n')
+                    if (by[nStart + i] == '\r' || by[nStart + i] == '\n')
                     {
                         nMaxLength = i;
                         break;
@@ -137,10 +137,10 @@ namespace LayerView
 
                 // The text test covers only the cut first line, so binary bytes after a line break
                 // do not matter.
-                bool bIsAscii = LayerUtilities.IsAscii(by, 0, nMaxLength);
+                bool bIsAscii = LayerUtilities.IsAscii(by, nStart, nMaxLength);
 
                 if (bIsAscii)
-                    return LayerUtilities.ToString(by, 0, nMaxLength);
+                    return LayerUtilities.ToString(by, nStart, nMaxLength);
                 else
                     return "<Binary Data>";
             }

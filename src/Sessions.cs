@@ -133,10 +133,9 @@ namespace LayerView
     {
       lock (m_sessionHashes)
       {
-        // A repeated SYN for an existing tuple keeps the old hash entry, but the new session is
-        // still listed by Id.
-        if (!m_sessionHashes.ContainsKey(sessionHash))
-          m_sessionHashes.Add(sessionHash, s);
+        // A repeated SYN for an existing tuple points the hash at the new session, and the old
+        // session stays listed by Id.
+        m_sessionHashes[sessionHash] = s;
         m_sessions.Add(s.Id, s);
       }
     }
