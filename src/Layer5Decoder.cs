@@ -47,9 +47,8 @@ namespace LayerView
             string[] ss = ts==null ? null : new string[ts.Count];
             for (int i=0; ts!=null && i<ts.Count; i++) {
                 byte[] by = ts[i].GetData();
-                // Assumes every transfer has data; a null GetData result would throw here, whereas
-                // Decode below handles it.
-                ss[i] = GetDescription(by, 0, by.Length, ts[i].Direction);
+                // A transfer without data is described with a null buffer, as Decode below allows.
+                ss[i] = GetDescription(by, 0, by == null ? 0 : by.Length, ts[i].Direction);
             }
 
             return ss;

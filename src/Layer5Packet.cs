@@ -50,8 +50,8 @@ namespace LayerView
                 PacketDataField[] fields;
                 PacketDataValue[] values;
                 // Only the field list is needed here, so direction is left undefined. The data
-                // runs from m_nPos to the end of the buffer; the stored length is not used.
-                m_decoder.Decode(m_packet, (int)m_nPos, m_packet.Length - (int)m_nPos, LayerView.Direction.UNDEFINED, out fields, out values);
+                // runs from m_nPos for the stored length, or to the end of a shorter buffer.
+                m_decoder.Decode(m_packet, (int)m_nPos, (int)Math.Min(m_nLen, (uint)m_packet.Length - m_nPos), LayerView.Direction.UNDEFINED, out fields, out values);
                 return fields;
             }
             catch (Exception e)
@@ -74,7 +74,7 @@ namespace LayerView
             PacketDataValue[] values;
             // Same range as GetAllDataFields, but with this packet's direction; any decoder
             // exception passes to the caller, unlike GetAllDataFields.
-            m_decoder.Decode(m_packet, (int)m_nPos, m_packet.Length - (int)m_nPos, this.Direction, out fields, out values);
+            m_decoder.Decode(m_packet, (int)m_nPos, (int)Math.Min(m_nLen, (uint)m_packet.Length - m_nPos), this.Direction, out fields, out values);
             this.DataValues = values;
             return true;
         }

@@ -47,10 +47,9 @@ namespace LayerView.Protocols.L3
         public override string  ToProtocolAddressString(byte[] byAddr, int nPos)
         {
  	        UInt32 nAddr = 0;
-            if (byAddr.Length < 4)
+            if (byAddr.Length < nPos + 4)
                 return "-";
-            // Reads four bytes big-endian from nPos, so C0 A8 00 01 gives 192.168.0.1. The length
-            // check ignores nPos.
+            // Reads four bytes big-endian from nPos, so C0 A8 00 01 gives 192.168.0.1.
             for (int i = 0; i < 4; i++)
                 nAddr |= (UInt32)byAddr[i + nPos] << (3 - i) * 8;
             return ToIPv4Address(nAddr);

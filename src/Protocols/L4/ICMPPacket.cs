@@ -40,10 +40,10 @@ namespace LayerView.Protocols.L4
 
     public override byte IPv4ProtocolNumber { get { return 1; } }
     /// <summary>
-    /// This is 64 bits of fields (type, code, checksum, id, seq), yet GetData and GetDataStartPos
-    /// add it to byte positions.
+    /// The 8 bytes of fields (type, code, checksum, id, seq), in bytes as GetData and
+    /// GetDataStartPos add it to byte positions.
     /// </summary>
-    public override uint HeaderLength { get { return 64; } }
+    public override uint HeaderLength { get { return 8; } }
     public override int GetSrcPort() { return -1; }
     public override int GetDstPort() { return -1; }
 

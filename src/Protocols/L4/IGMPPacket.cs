@@ -128,20 +128,21 @@ namespace LayerView.Protocols.L4 {
                     nOffset += 8; //numsrc
                     uint nSources = GetUIntAt(nOffset, 16);
                     nOffset += 16; //mcaddr
-                    vals.Add(new PacketDataValue("group.type", nType1, ((int) m_nPos) * 8 + ((int) nOffset) + 0, 8, new uint[] { j, 0 }, "" + nType1 + " - " + GetGroupTypeDescription(nType1)));
-                    vals.Add(new PacketDataValue("group.auxlen", nAuxLen, ((int) m_nPos) * 8 + ((int) nOffset) + 0, 8, new uint[] { j, 0 }));
-                    vals.Add(new PacketDataValue("group.numsources", nSources, ((int) m_nPos) * 8 + ((int) nOffset) + 0, 16, new uint[] { j, 0 }));
+                    vals.Add(new PacketDataValue("group.type", nType1, ((int) m_nPos) * 8 + ((int) nOffset) - 32, 8, new uint[] { j, 0 }, "" + nType1 + " - " + GetGroupTypeDescription(nType1)));
+                    vals.Add(new PacketDataValue("group.auxlen", nAuxLen, ((int) m_nPos) * 8 + ((int) nOffset) - 24, 8, new uint[] { j, 0 }));
+                    vals.Add(new PacketDataValue("group.numsources", nSources, ((int) m_nPos) * 8 + ((int) nOffset) - 16, 16, new uint[] { j, 0 }));
                     vals.Add(new PacketDataValue("group.mcaddr", Protocol.ToIPv4Address(GetBytesAt(nOffset / 8, 4)), ((int) m_nPos) * 8 + ((int) nOffset) + 0, 32, new uint[] { j, 0 }));
                     nOffset += 32; //srcaddrs
                     for (uint i = 0; i < nSources && ((m_nPos + (nOffset / 8) + 4) <= m_packet.Length); i++) {
                         vals.Add(new PacketDataValue("group.srcaddr", Protocol.ToIPv4Address(GetBytesAt(nOffset / 8, 4)), ((int) m_nPos) * 8 + ((int) nOffset) + 0, 32, new uint[] { j, i }));
                         nOffset += 32;
                     }
-                    if ((m_nPos + (nOffset / 8) + nAuxLen) > m_packet.Length) {
+                    // The aux data length counts 4-byte words.
+                    if ((m_nPos + (nOffset / 8) + nAuxLen * 4) > m_packet.Length) {
                         break;
                     }
-                    vals.Add(new PacketDataValue("group.aux", GetBytesAt(nOffset / 8, nAuxLen), ((int) m_nPos) * 8 + ((int) nOffset) + 0, (int) nAuxLen * 8, new uint[] { j, 0 }));
-                    nOffset += nAuxLen * 8; //aux
+                    vals.Add(new PacketDataValue("group.aux", GetBytesAt(nOffset / 8, nAuxLen * 4), ((int) m_nPos) * 8 + ((int) nOffset) + 0, (int) nAuxLen * 32, new uint[] { j, 0 }));
+                    nOffset += nAuxLen * 32; //aux
                 }
                 Description = "IGMP " + pt;
             }

@@ -130,7 +130,7 @@ namespace LayerView.Protocols.L4
 		public uint Acknowledgement { get { return (uint)GetULongAt(64, 32); } }
 		public uint DataOffset { get { return GetUIntAt(96, 4); } }
 		public uint Reserved { get { return GetUIntAt(100, 4); } }
-		public uint Flags { get { return GetUIntAt(100, 12); } }
+		public uint Flags { get { return GetUIntAt(106, 6); } }
 		public uint Window { get { return GetUIntAt(112, 16); } }
 		public uint Checksum { get { return GetUIntAt(128, 16); } }
 		public uint Urgent { get { return GetUIntAt(144, 16); } }
@@ -158,7 +158,7 @@ namespace LayerView.Protocols.L4
 					for (int index3=index+2; index3+8<=index2; index3+=8)
 					{
 						uint _start = LayerUtilities.ToUint(b, index3, 4);
-						uint _end = LayerUtilities.ToUint(b, index3+4, 8);
+						uint _end = LayerUtilities.ToUint(b, index3+4, 4);
 						start.Add(_start);
 						end.Add(_end);
 					}

@@ -94,8 +94,8 @@ namespace LayerView.Protocols.L5
             fields.Add(new PacketDataField("siaddr", "Next Server IP", PacketDataField.DATATYPE_STRING));
             fields.Add(new PacketDataField("giaddr", "Relay Agent IP", PacketDataField.DATATYPE_STRING));
             fields.Add(new PacketDataField("chaddr", "H/W Address", PacketDataField.DATATYPE_STRING));
-            fields.Add(new PacketDataField("sname", "Server Name", PacketDataField.DATATYPE_NUMBER));
-            fields.Add(new PacketDataField("file", "Boot File", PacketDataField.DATATYPE_NUMBER));
+            fields.Add(new PacketDataField("sname", "Server Name", PacketDataField.DATATYPE_STRING));
+            fields.Add(new PacketDataField("file", "Boot File", PacketDataField.DATATYPE_STRING));
             fields.Add(new PacketDataField("options.magic", "Magic #", PacketDataField.DATATYPE_NUMBER));
 
             return fields.ToArray();
@@ -132,12 +132,12 @@ namespace LayerView.Protocols.L5
 
             int nDataIdx = nStart + 240;
 
-            while (nDataIdx < by.Length)
+            while (nDataIdx < nStart + nLen)
             {
                 int nWordLen = by[nDataIdx] == 0 || by[nDataIdx] == 0xff ? 0 : 1;
-                byte lOptionLen = by[nDataIdx] == 0 || by[nDataIdx] == 0xff || nDataIdx == by.Length - 1 ? (byte)0 : by[nDataIdx + 1];
+                byte lOptionLen = by[nDataIdx] == 0 || by[nDataIdx] == 0xff || nDataIdx == nStart + nLen - 1 ? (byte)0 : by[nDataIdx + 1];
 
-                if (nDataIdx + 1 + lOptionLen < by.Length)
+                if (nDataIdx + 1 + lOptionLen < nStart + nLen)
                 {
                     byte[] obOptionData = LayerUtilities.GetBytesAt(by, (uint)nDataIdx, (uint)(2 + lOptionLen));
 
@@ -197,7 +197,8 @@ namespace LayerView.Protocols.L5
         private static bool AddOption(byte[] data, int nStart, ref List<PacketDataField> fields, ref List<PacketDataValue> values)
         {
             byte lCode = data[0];
-            uint lLen = (uint)(data.Length > 1 ? data[1] : 0);
+            // Pad and End are a single byte, so the byte after them is not their length.
+            uint lLen = (uint)(data.Length > 1 && lCode != 0 && lCode != 255 ? data[1] : 0);
             uint lRemLen = lLen;
 
             string sDescr = null;

@@ -40,7 +40,7 @@ namespace LayerView.Protocols.L5
         {
             if (by != null && nLen != 0)
             {
-                return LayerUtilities.ToFirstLineString(by, 4096);
+                return LayerUtilities.ToFirstLineString(LayerUtilities.GetBytesAt(by, (uint)nStart, (uint)Math.Min(nLen, 4096)), 4096);
             }
             return "<No Data>";
         }
@@ -51,7 +51,7 @@ namespace LayerView.Protocols.L5
 
             flds.Add(new PacketDataField("query.method", "Method", PacketDataField.DATATYPE_STRING, "The HTTP query verb used. One of:\r\n\r\nGET\r\nHEAD\r\nPOST\r\nPUT\r\nDELETE\r\nOPTIONS\r\nTRACE\r\nCONNECT"));
             flds.Add(new PacketDataField("query.httpver", "HTTP Version", PacketDataField.DATATYPE_NUMBER, "The HTTP version number used in the query"));
-            flds.Add(new PacketDataField("query.url", "URL", PacketDataField.DATATYPE_NUMBER, "The URL requested"));
+            flds.Add(new PacketDataField("query.url", "URL", PacketDataField.DATATYPE_STRING, "The URL requested"));
             flds.Add(new PacketDataField("response.httpver", "HTTP Version", PacketDataField.DATATYPE_NUMBER, "The HTTP version number returned in the response"));
             flds.Add(new PacketDataField("response.code", "Status Code", PacketDataField.DATATYPE_NUMBER, "The HTTP status code. For a full list of HTTP status codes, see http://www.w3.org/Protocols/rfc2616/rfc2616-sec10.html"));
 
@@ -80,10 +80,9 @@ namespace LayerView.Protocols.L5
             {
                 // get cmd
                 StringTokenizer st = new StringTokenizer(s, " ");
-                // Only a first line of exactly three space-separated parts is decoded; a status
-                // line whose reason phrase has spaces, such as "HTTP/1.1 404 Not Found", has more
-                // parts and yields no values.
-                if (st.CountTokens() == 3)
+                // Only a first line of at least three space-separated parts is decoded; a status
+                // line whose reason phrase has spaces, such as "HTTP/1.1 404 Not Found", has more.
+                if (st.CountTokens() >= 3)
                 {
                     string sVerb = st.GetNextToken().ToUpper();
                     if (IsHTTPVerb(sVerb))

@@ -50,7 +50,7 @@ namespace LayerView.Protocols.L5
         {
             if (by != null && nLen != 0)
             {
-                return LayerUtilities.ToFirstLineString(by, 4096);
+                return LayerUtilities.ToFirstLineString(LayerUtilities.GetBytesAt(by, (uint)nStart, (uint)Math.Min(nLen, 4096)), 4096);
             }
             else
             {
@@ -107,9 +107,9 @@ namespace LayerView.Protocols.L5
                 {
                     // process each entire line in turn
                     string next = followto.GetNextToken();
-                    // TokenStart is relative to nStart, so nStart is added to get an absolute byte
-                    // offset into the buffer.
-                    int nPos = followto.TokenStart + nStart;
+                    // TokenStart already includes nStart, so it is an absolute byte offset into the
+                    // buffer.
+                    int nPos = followto.TokenStart;
 
                     // pull the words out of the particular line
                     int n = next.IndexOf(' ');
@@ -124,7 +124,7 @@ namespace LayerView.Protocols.L5
                     }
 
                     // take appropriate action
-                    if (IsSMTPVerb(cmd))
+                    if (IsSMTPVerb(cmd.ToUpper()))
                     {
                         // The argument offsets are 0 when there are no arguments, so ParseCommand
                         // gets a zero-length argument span.
@@ -217,10 +217,9 @@ namespace LayerView.Protocols.L5
         private bool ParseCommand(string cmd, int nCmdStart, int nCmdEnd, string args, int nArgsStart, int nArgsEnd, ref List<PacketDataValue> vals)
         {
             int nArgsLen = nArgsEnd - nArgsStart;
-            // The command field position is passed as a start and end in bits, whereas argument
-            // fields below pass a start and length.
+            // Each field is given its start and length in bits.
             cmd = cmd.ToUpper();
-            vals.Add(new PacketDataValue("command", cmd, nCmdStart*8, nCmdEnd*8));
+            vals.Add(new PacketDataValue("command", cmd, nCmdStart*8, (nCmdEnd - nCmdStart)*8));
 
             if ("QUIT".Equals(cmd) || "NOOP".Equals(cmd) || "DATA".Equals(cmd) || "RSET".Equals(cmd))
             {
@@ -242,11 +241,11 @@ namespace LayerView.Protocols.L5
             else if ("MAIL".Equals(cmd))
             {
                 // The "from:" match is case-insensitive, and idx is relative to the argument
-                // start, so it is added to the absolute offset.
+                // start, so it and the prefix are added to the absolute offset.
                 int idx = args.ToLower().IndexOf("from:");
                 if (idx >= 0)
                 {
-                    nArgsStart += idx;
+                    nArgsStart += idx + 5;
                     args = args.Substring(idx + 5);
                     while (args.Length > 0 && (args[0] == ' ' || args[0] == '\t'))
                     {
@@ -263,13 +262,11 @@ namespace LayerView.Protocols.L5
                         nEnd = n;
                         string p = args.Substring(0, n);
                         string addr = args.Substring(n + 1);
-                        // The parameter length comes from the original argument length, which was
-                        // taken before the "from:" prefix and whitespace were stripped.
-                        vals.Add(new PacketDataValue("mailparams", addr, (nArgsStart + n + 1)*8, (nArgsLen - n - 1)*8));
+                        // The parameters run from after the space to the end of the stripped
+                        // arguments.
+                        vals.Add(new PacketDataValue("mailparams", addr, (nArgsStart + n + 1)*8, (args.Length - n - 1)*8));
                     }
-                    // The last argument here is an end offset rather than a length, and it is
-                    // nArgsStart-1 when no parameters follow.
-                    vals.Add(new PacketDataValue("mailfrom", args.Substring(0, nEnd).Trim(), nArgsStart*8, (nArgsStart+n)*8));
+                    vals.Add(new PacketDataValue("mailfrom", args.Substring(0, nEnd).Trim(), nArgsStart*8, nEnd*8));
                     return true;
                 }
                 return false;
@@ -280,7 +277,7 @@ namespace LayerView.Protocols.L5
                 int idx = args.ToLower().IndexOf("to:");
                 if (idx >= 0)
                 {
-                    nArgsStart += idx;
+                    nArgsStart += idx + 3;
                     args = args.Substring(idx + 3);
                     while (args.Length > 0 && (args[0] == ' ' || args[0] == '\t'))
                     {
@@ -295,9 +292,9 @@ namespace LayerView.Protocols.L5
                         nEnd = n;
                         string p = args.Substring(0, n);
                         string addr = args.Substring(n + 1);
-                        vals.Add(new PacketDataValue("rcptparams", addr, (nArgsStart + n + 1)*8, (nArgsLen - n - 1)*8));
+                        vals.Add(new PacketDataValue("rcptparams", addr, (nArgsStart + n + 1)*8, (args.Length - n - 1)*8));
                     }
-                    vals.Add(new PacketDataValue("rcptto", args.Substring(0, nEnd).Trim(), nArgsStart*8 , (nArgsStart+n)*8));
+                    vals.Add(new PacketDataValue("rcptto", args.Substring(0, nEnd).Trim(), nArgsStart*8 , nEnd*8));
                     return true;
                 }
                 return false;
@@ -316,9 +313,8 @@ namespace LayerView.Protocols.L5
             {
                 if (args.Length > 0)
                 {
-                    // Int16.Parse throws on a non-numeric topic such as "HELP MAIL", and the
-                    // exception propagates out of Decode.
-                    int id = Int16.Parse(args.Trim());
+                    // The topic is text, usually a command name such as "HELP MAIL".
+                    string id = args.Trim();
                     vals.Add(new PacketDataValue("help", id, nArgsStart*8, nArgsLen*8));
                 }
                 return true;
