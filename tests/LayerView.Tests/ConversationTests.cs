@@ -73,10 +73,12 @@ namespace LayerView.Tests
             PacketDump dump = Load(
                 TestSupport.Tcp(C, 4000, S, 7000, 100, 0, SYN),
                 TestSupport.Tcp(S, 7000, C, 4000, 500, 101, SYN | ACK),
-                TestSupport.Tcp(C, 4000, S, 7000, 900, 0, SYN));
+                TestSupport.Tcp(C, 4000, S, 7000, 900, 0, SYN),
+                TestSupport.Tcp(S, 7000, C, 4000, 700, 901, SYN | ACK));
 
             Assert.Same(dump.GetPacket(1).Session, dump.GetPacket(2).Session);
             Assert.NotSame(dump.GetPacket(1).Session, dump.GetPacket(3).Session);
+            Assert.Same(dump.GetPacket(3).Session, dump.GetPacket(4).Session);
             Assert.Equal(2, dump.Sessions.AllSessions.Count);
             Assert.Empty(dump.GetPacket(1).Session.SessionTransfers);
         }
@@ -105,46 +107,73 @@ namespace LayerView.Tests
         {
             PacketDump dump = Load(
                 TestSupport.Tcp(C, 4000, S, 80, 101, 501, PSH_ACK, "GET /index.html HTTP/1.0\r\nHost: a\r\n\r\n"),
-                TestSupport.Tcp(S, 80, C, 4000, 501, 139, PSH_ACK, "HTTP/1.0 200 OK\r\n\r\nhi"));
+                TestSupport.Tcp(S, 80, C, 4000, 501, 139, PSH_ACK, "HTTP/1.0 200 OK\r\n\r\nhi"),
+                TestSupport.Tcp(C, 4000, S, 80, 138, 522, PSH_ACK, "GET /gone HTTP/1.0\r\n\r\n"),
+                TestSupport.Tcp(S, 80, C, 4000, 522, 160, PSH_ACK, "HTTP/1.0 404 Not Found\r\nServer: x\r\n\r\n"));
 
             Layer5Decoder decoder = dump.GetPacket(1).Session.GetProtocolDecoder();
             Assert.Equal("HTTP", decoder.Name);
             Assert.Equal("HTTP", dump.GetPacket(2).ProtocolName);
-            Assert.Equal(new[] { "GET /index.html HTTP/1.0", "HTTP/1.0 200 OK" }, decoder.GetTransfersDescriptions());
+            Assert.Equal(new[] { "GET /index.html HTTP/1.0", "HTTP/1.0 200 OK", "GET /gone HTTP/1.0", "HTTP/1.0 404 Not Found" },
+                decoder.GetTransfersDescriptions());
 
             PacketDataField[][] fields;
             PacketDataValue[][] values;
             decoder.Decode(decoder.Session.SessionTransfers.ToArray(), out fields, out values);
             Assert.Equal("/index.html", values[0].First(v => v.Field == "query.url").Value);
             Assert.Equal(200, values[1].First(v => v.Field == "response.code").Value);
+            Assert.Equal(404, values[3].First(v => v.Field == "response.code").Value);
+            Assert.Equal("x", values[3].First(v => v.Field == "response.server").Value);
+        }
+
+        /// <summary>
+        /// The value of the field in the given byte range of a frame's TCP payload (bit positions).
+        /// </summary>
+        static void AssertAt(Layer layer, string field, object value, int byteFrom, int byteLen)
+        {
+            const int PAYLOAD = 14 + 20 + 20;
+            PacketDataValue v = layer.DataValues.First(x => x.Field == field);
+            Assert.Equal(value, v.Value);
+            Assert.Equal((PAYLOAD + byteFrom) * 8, v.BitFrom);
+            Assert.Equal(byteLen * 8, v.BitLen);
         }
 
         [Fact]
         public void AnSmtpPacketDecodesInItsDirection()
         {
+            // The reply's frame ends in four bytes past the IP length, as a frame check sequence.
+            const string commands = "HELO client\r\nMAIL FROM:<a@b> SIZE=10\r\nRCPT TO:<c@d> NOTIFY=NEVER\r\nHELP MAIL\r\n";
             PacketDump dump = Load(
-                TestSupport.Tcp(S, 25, C, 4000, 501, 101, PSH_ACK, "220 mx ready\r\n"),
-                TestSupport.Tcp(C, 4000, S, 25, 101, 515, PSH_ACK, "HELO client\r\nMAIL FROM:<a@b>\r\n"));
+                TestSupport.Tcp(S, 25, C, 4000, 501, 101, PSH_ACK, "220 mx ready\r\n").Concat(new byte[4]).ToArray(),
+                TestSupport.Tcp(C, 4000, S, 25, 101, 515, PSH_ACK, commands));
 
             Layer5Packet reply = dump.GetPacket(1).GetLayer5Packet(), command = dump.GetPacket(2).GetLayer5Packet();
             Assert.Equal("SMTP", command.Name);
             Assert.Equal(Direction.DOWNSTREAM, reply.Direction);
             Assert.Equal(220u, Value(reply, "res"));
+            Assert.Equal("mx ready", Value(reply, "restext"));
             Assert.Equal(Direction.UPSTREAM, command.Direction);
             Assert.Equal("client", Value(command, "helo"));
-            Assert.Equal("<a@b>", Value(command, "mailfrom"));
+            AssertAt(command, "command", "HELO", 0, 4);
+            Assert.Equal(new[] { "HELO", "MAIL", "RCPT", "HELP" }, command.DataValues.Where(v => v.Field == "command").Select(v => v.Value));
+            AssertAt(command, "mailfrom", "<a@b>", commands.IndexOf("<a@b>"), 5);
+            AssertAt(command, "mailparams", "SIZE=10", commands.IndexOf("SIZE"), 7);
+            AssertAt(command, "rcptto", "<c@d>", commands.IndexOf("<c@d>"), 5);
+            AssertAt(command, "rcptparams", "NOTIFY=NEVER", commands.IndexOf("NOTIFY"), 12);
+            Assert.Equal("MAIL", Value(command, "help"));
         }
 
         [Fact]
         public void ADhcpPacketShowsItsHeaderFieldsAtTheirBytes()
         {
-            byte[] dhcp = new byte[244];
+            // The options hold a pad byte before the end marker.
+            byte[] dhcp = new byte[245];
             dhcp[0] = 1; dhcp[1] = 1; dhcp[2] = 6;
             TestSupport.Ip("10.0.0.9").CopyTo(dhcp, 24);
             TestSupport.MacA.CopyTo(dhcp, 28);
-            new byte[] { 0x63, 0x82, 0x53, 0x63, 53, 1, 1, 255 }.CopyTo(dhcp, 236);
+            new byte[] { 0x63, 0x82, 0x53, 0x63, 53, 1, 1, 0, 255 }.CopyTo(dhcp, 236);
             byte[] frame = TestSupport.IPv4("0.0.0.0", "255.255.255.255", 17,
-                new byte[] { 0, 68, 0, 67, 0, 252, 0, 0 }.Concat(dhcp).ToArray());
+                new byte[] { 0, 68, 0, 67, 0, 253, 0, 0 }.Concat(dhcp).ToArray());
             Layer5Packet l5 = Load(frame).GetPacket(1).GetLayer5Packet();
 
             Assert.Equal("DHCP", l5.Name);
@@ -156,6 +185,17 @@ namespace LayerView.Tests
             Assert.Equal((start + 24) * 8, giaddr.BitFrom);
             Assert.Equal("00-11-22-33-44-55", chaddr.Value);
             Assert.Equal((start + 28) * 8, chaddr.BitFrom);
+            Assert.Equal(1u, l5.DataValues.First(v => v.Field == "options.messagetype").Value);
+            Assert.Contains(l5.DataValues, v => v.Field == "options.pad");
+        }
+
+        [Fact]
+        public void AnUnknownProtocolDescribesTheGivenRangeAsTextOrBinary()
+        {
+            Layer5Decoder decoder = Load(TestSupport.Udp(C, 5000, S, 9999, "q")).GetPacket(1).Session.GetProtocolDecoder();
+            byte[] by = { 1, 2, (byte)'h', (byte)'i', 13, 10, 1, 2, (byte)'a', 1 };
+            Assert.Equal("hi", decoder.GetDescription(by, 2, 6, Direction.UPSTREAM));
+            Assert.Equal("<Binary Data>", decoder.GetDescription(by, 8, 2, Direction.UPSTREAM));
         }
     }
 }

@@ -152,6 +152,24 @@ namespace LayerView.Tests
             Assert.Equal("tcp and udp.dstport=53", dialog.FilterText);
         }
 
+        [Fact]
+        public void ASavedFilterKeepsItsRowWhenARenameIsLeftOrItsExpressionCancelled()
+        {
+            Properties.Settings.Default.Filters = null;
+            TestSupport.SetBoot("s_packetFilters", new PacketFilters());
+            Boot.PacketFilters.PacketFiltersList.Add(new PacketFilter("tcp", "web"));
+            FilterRulesDialog dialog = new FilterRulesDialog(TestSupport.Panel(TestSupport.NewAppForm()));
+            ListView rows = Field<ListView>(dialog, "m_rulesListbox");
+            MethodInfo complete = typeof(FilterRulesDialog).GetMethod("OnAfterLabelEditComplete", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            complete.Invoke(dialog, new object[] { new LabelEditEventArgs(0, null) });
+            Assert.Single(rows.Items);
+            TestSupport.WithModal<object>(() => complete.Invoke(dialog, new object[] { new LabelEditEventArgs(0, "mail") }),
+                f => f.DialogResult = DialogResult.Cancel);
+            Assert.Single(rows.Items);
+            Assert.Equal("mail", dialog.Filters.Single().FilterName);
+        }
+
         static PacketColourRule Rule(string name, string expression, Color background)
         {
             return new PacketColourRule(name, new PacketFilter(expression), background, Color.FromArgb(128, 1, 2, 3));
