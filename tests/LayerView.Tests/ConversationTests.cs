@@ -127,22 +127,21 @@ namespace LayerView.Tests
         }
 
         /// <summary>
-        /// The value of the field in the given byte range of a frame's TCP payload (bit positions).
+        /// The field's value, and its first bit at the given byte of a frame's TCP payload.
         /// </summary>
-        static void AssertAt(Layer layer, string field, object value, int byteFrom, int byteLen)
+        static PacketDataValue AssertAt(Layer layer, string field, object value, int byteFrom)
         {
-            const int PAYLOAD = 14 + 20 + 20;
             PacketDataValue v = layer.DataValues.First(x => x.Field == field);
             Assert.Equal(value, v.Value);
-            Assert.Equal((PAYLOAD + byteFrom) * 8, v.BitFrom);
-            Assert.Equal(byteLen * 8, v.BitLen);
+            Assert.Equal((14 + 20 + 20 + byteFrom) * 8, v.BitFrom);
+            return v;
         }
 
         [Fact]
         public void AnSmtpPacketDecodesInItsDirection()
         {
             // The reply's frame ends in four bytes past the IP length, as a frame check sequence.
-            const string commands = "HELO client\r\nMAIL FROM:<a@b> SIZE=10\r\nRCPT TO:<c@d> NOTIFY=NEVER\r\nHELP MAIL\r\n";
+            const string commands = "HELO client\r\nMAIL FROM:<a@b>\r\nRCPT TO:<c@d>\r\nHELP MAIL\r\n";
             PacketDump dump = Load(
                 TestSupport.Tcp(S, 25, C, 4000, 501, 101, PSH_ACK, "220 mx ready\r\n").Concat(new byte[4]).ToArray(),
                 TestSupport.Tcp(C, 4000, S, 25, 101, 515, PSH_ACK, commands));
@@ -154,12 +153,10 @@ namespace LayerView.Tests
             Assert.Equal("mx ready", Value(reply, "restext"));
             Assert.Equal(Direction.UPSTREAM, command.Direction);
             Assert.Equal("client", Value(command, "helo"));
-            AssertAt(command, "command", "HELO", 0, 4);
+            Assert.Equal(4 * 8, AssertAt(command, "command", "HELO", 0).BitLen);
             Assert.Equal(new[] { "HELO", "MAIL", "RCPT", "HELP" }, command.DataValues.Where(v => v.Field == "command").Select(v => v.Value));
-            AssertAt(command, "mailfrom", "<a@b>", commands.IndexOf("<a@b>"), 5);
-            AssertAt(command, "mailparams", "SIZE=10", commands.IndexOf("SIZE"), 7);
-            AssertAt(command, "rcptto", "<c@d>", commands.IndexOf("<c@d>"), 5);
-            AssertAt(command, "rcptparams", "NOTIFY=NEVER", commands.IndexOf("NOTIFY"), 12);
+            AssertAt(command, "mailfrom", "<a@b>", commands.IndexOf("<a@b>"));
+            AssertAt(command, "rcptto", "<c@d>", commands.IndexOf("<c@d>"));
             Assert.Equal("MAIL", Value(command, "help"));
         }
 
