@@ -373,9 +373,12 @@ namespace LayerView
                 int day=31-Boot.TrialDaysRemaining;
 				string text=Boot.AppName+" trial"+(day>30 ? " has EXPIRED" : " - day "+day+" of 30");
 				
-				g.DrawString(text,fontBold,new SolidBrush(LayerUtilities.ToColour(0xffbb0000)),
+				using(Brush brush=new SolidBrush(LayerUtilities.ToColour(0xffbb0000)))
+					g.DrawString(text,fontBold,brush,
 						new Rectangle(new Point(0,0),new Size(m_menu.Size.Width-3,m_menu.Size.Height)),sf);
 			}
+			fontBold.Dispose();
+			sf.Dispose();
 		}
 		/// <summary>
 		/// Runs on every close, including the one forced by an expired trial. The constructor reads
