@@ -79,23 +79,23 @@ namespace LayerView.Protocols.L4 {
             if (nType == PACKETTYPE_MEMBERSHIP_QUERY) {
                 uint nRespCode = GetUIntAt(8, 8);
                 uint nMaxResp = (nRespCode < 128 ? nRespCode : (((GetUIntAt(12, 4) | 0x10) << ((int) (3 + GetUIntAt(9, 3))))));
-                uint nType1 = 3;
+                uint nVersion = 3;
                 uint nDataSize = ((uint) m_packet.Length) - m_nPos;
                 if (nDataSize != 8 && nDataSize < 12) {
                     Error = "Invalid packet length: RFC 3376 requires v1/2 IGMP packets to be 8 bytes in length, and v3 packets to be >=12 bytes in length";
                     return false;
                 }
                 if (nDataSize == 8) {
-                    nType1 = (uint) (nRespCode == 0 ? 1 : 2);
+                    nVersion = (uint) (nRespCode == 0 ? 1 : 2);
                 }
-                uint nQQIC = (nType1 == 3 ? GetUIntAt(72, 8) : 0);
+                uint nQQIC = (nVersion == 3 ? GetUIntAt(72, 8) : 0);
                 uint nQQIT = (nQQIC < 128 ? nQQIC : (((GetUIntAt(76, 4) | 0x10) << ((int) (3 + GetUIntAt(73, 3))))));
-                uint nSources = (nType1 == 3 ? GetUIntAt(80, 16) : 0);
+                uint nSources = (nVersion == 3 ? GetUIntAt(80, 16) : 0);
                 vals.Add(new PacketDataValue("maxrespcode", nRespCode, ((int) m_nPos) * 8 + 8, 8));
                 vals.Add(new PacketDataValue("maxresptime", nMaxResp, ((int) m_nPos) * 8 + 8, 8));
                 vals.Add(new PacketDataValue("cksum", GetUIntAt(16, 16), ((int) m_nPos) * 8 + 16, 16));
                 vals.Add(new PacketDataValue("groupip", Protocol.ToIPv4Address(GetBytesAt(4, 4)), ((int) m_nPos) * 8 + 32, 32));
-                if (nType1 == 3) {
+                if (nVersion == 3) {
                     vals.Add(new PacketDataValue("resv", GetUIntAt(64, 4), ((int) m_nPos) * 8 + 64, 4));
                     vals.Add(new PacketDataValue("s", GetUIntAt(68, 1), ((int) m_nPos) * 8 + 68, 1));
                     vals.Add(new PacketDataValue("qrv", GetUIntAt(69, 3), ((int) m_nPos) * 8 + 69, 3));
@@ -122,13 +122,13 @@ namespace LayerView.Protocols.L4 {
                 //now the group records...
                 for (uint nOffset = 64, j = 0; j < nGroups && ((m_nPos + (nOffset / 8) + 8) <= m_packet.Length); j++) {
                     //read each group out
-                    uint nType1 = GetUIntAt(nOffset, 8);
+                    uint nGroupType = GetUIntAt(nOffset, 8);
                     nOffset += 8; //aux
                     uint nAuxLen = GetUIntAt(nOffset, 8);
                     nOffset += 8; //numsrc
                     uint nSources = GetUIntAt(nOffset, 16);
                     nOffset += 16; //mcaddr
-                    vals.Add(new PacketDataValue("group.type", nType1, ((int) m_nPos) * 8 + ((int) nOffset) - 32, 8, new uint[] { j, 0 }, "" + nType1 + " - " + GetGroupTypeDescription(nType1)));
+                    vals.Add(new PacketDataValue("group.type", nGroupType, ((int) m_nPos) * 8 + ((int) nOffset) - 32, 8, new uint[] { j, 0 }, "" + nGroupType + " - " + GetGroupTypeDescription(nGroupType)));
                     vals.Add(new PacketDataValue("group.auxlen", nAuxLen, ((int) m_nPos) * 8 + ((int) nOffset) - 24, 8, new uint[] { j, 0 }));
                     vals.Add(new PacketDataValue("group.numsources", nSources, ((int) m_nPos) * 8 + ((int) nOffset) - 16, 16, new uint[] { j, 0 }));
                     vals.Add(new PacketDataValue("group.mcaddr", Protocol.ToIPv4Address(GetBytesAt(nOffset / 8, 4)), ((int) m_nPos) * 8 + ((int) nOffset) + 0, 32, new uint[] { j, 0 }));
@@ -157,7 +157,7 @@ namespace LayerView.Protocols.L4 {
             switch (nType) {
                 case PACKETTYPE_MEMBERSHIP_QUERY:
                     return "Membership query";
-                case PACKETTYPE_MEMBERSHIP_REPORTv2:
+                case PACKETTYPE_MEMBERSHIP_REPORTv3:
                     return "Membership report";
                 default:
                     return null;
@@ -185,7 +185,6 @@ namespace LayerView.Protocols.L4 {
         #endregion
         #region Constants
         private const uint PACKETTYPE_MEMBERSHIP_QUERY = 0x11;
-        private const uint PACKETTYPE_MEMBERSHIP_REPORTv2 = 0x22;
         private const uint PACKETTYPE_MEMBERSHIP_REPORTv3 = 0x22;
         private const uint GROUPTYPE_MODE_IS_INCLUDE = 0x1;
         private const uint GROUPTYPE_MODE_IS_EXCLUDE = 0x2;
