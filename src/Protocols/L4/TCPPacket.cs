@@ -154,13 +154,11 @@ namespace LayerView.Protocols.L4
 					List<uint> start = new List<uint>();
 					List<uint> end = new List<uint>();
 
-					int index2 = Math.Min(index+leng, b.Length);
-					for (int index3=index+2; index3+8<=index2; index3+=8)
+					int optionEnd = Math.Min(index+leng, b.Length);
+					for (int blockPos=index+2; blockPos+8<=optionEnd; blockPos+=8)
 					{
-						uint _start = LayerUtilities.ToUint(b, index3, 4);
-						uint _end = LayerUtilities.ToUint(b, index3+4, 4);
-						start.Add(_start);
-						end.Add(_end);
+						start.Add(LayerUtilities.ToUint(b, blockPos, 4));
+						end.Add(LayerUtilities.ToUint(b, blockPos+4, 4));
 					}
 					return new uint[][] { start.ToArray(), end.ToArray() };
 				}
