@@ -19,25 +19,25 @@ namespace LayerView
                   System.Windows.Forms.Control c = (System.Windows.Forms.Control) container;
                   Rectangle contRect = c.ClientRectangle;
                   Control.ControlCollection subCons = c.Controls;
-                  int x = 0;
+                  int y = 0;
                   try
                   {
                      // The stack starts at the first child's current Top, so scrolling that child
-                     // moves the whole stack; with no children the exception is swallowed and x
+                     // moves the whole stack; with no children the exception is swallowed and y
                      // stays 0.
-                     x = subCons[0].Top;
+                     y = subCons[0].Top;
                   }
                   catch (Exception) {}
                   for (int i = 0; i < subCons.Count; i++)
                   {
                     if (subCons[i].Dock == DockStyle.None)
                     {
-                        subCons[i].Top = x;
+                        subCons[i].Top = y;
                         // The width fills the client area right of the control's Left, less its
                         // horizontal margin, but never drops below MinimumSize.Width.
                         subCons[i].Width = Math.Max(contRect.Width - subCons[i].Left-subCons[i].Margin.Horizontal, subCons[i].MinimumSize.Width);
                         subCons[i].Height = subCons[i].MinimumSize.Height;
-                        x += subCons[i].Height;
+                        y += subCons[i].Height;
                     }
                   }
                   // Returning false means the parent does not redo layout after this pass.
