@@ -81,7 +81,7 @@ namespace LayerView
 		/// <summary>
 		/// Location of the last mouse press.
 		/// </summary>
-		private Point __down;
+		private Point m_pMouseDown;
 
 		#region menu
 		private System.Windows.Forms.ContextMenuStrip m_cmenu;
@@ -201,7 +201,7 @@ namespace LayerView
 		/// <param name="e"></param>
 		private void OnMouseDown(object sender, MouseEventArgs e)
 		{
-			__down = e.Location;
+			m_pMouseDown = e.Location;
 			LayerView.MyUserControl.HitRegion hr = this.GetHitRegionAt(e.Location);
 			if (hr != null && "expand".Equals(hr.Name) && e.Button == MouseButtons.Left)
 			{
@@ -243,7 +243,7 @@ namespace LayerView
 			if (this.m_nColSizing >= 0)
 			{
 				// Width follows the drag from the width saved at mouse down, never below 1 px.
-				this.m_nColWidths[m_nColSizing] = Math.Max(1, m_nColSizingOldWidth + e.X - __down.X);
+				this.m_nColWidths[m_nColSizing] = Math.Max(1, m_nColSizingOldWidth + e.X - m_pMouseDown.X);
 				this.Invalidate();
 			}
 		}

@@ -361,8 +361,8 @@ namespace LayerView
 			// A protocol is skipped without notice if its type is not found, has no parameterless
 			// constructor, or returns no fields.
 			Type t = Type.GetType(protocol);
-			ConstructorInfo xc = (t == null ? null : t.GetConstructor(new Type[0]));
-			IPacketDataFieldSource pdfs = (xc == null) ? null : (IPacketDataFieldSource) xc.Invoke(new Object[0]);
+			ConstructorInfo ctor = (t == null ? null : t.GetConstructor(new Type[0]));
+			IPacketDataFieldSource pdfs = (ctor == null) ? null : (IPacketDataFieldSource) ctor.Invoke(new Object[0]);
 			PacketDataField[] fields = (pdfs == null ? null : pdfs.GetAllDataFields());
 
 			// Append the fields, if available, to the tree

@@ -274,8 +274,8 @@ namespace LayerView
 
     private void CopyPacket(uint nPacketId, bool bText)
     {
-      PacketDump packageDump = m_appPanel.PacketDump;
-      Packet packet = packageDump.GetPacket(nPacketId);
+      PacketDump packetDump = m_appPanel.PacketDump;
+      Packet packet = packetDump.GetPacket(nPacketId);
       byte[] contents = (packet == null ? null : packet.Contents); 
 
       StringBuilder strContents = new StringBuilder();

@@ -10,8 +10,7 @@ namespace LayerView
 
 		public PacketColoursDialog()
 		{
-			PacketColours rules = Boot.PacketColours;
-			m_rules = rules.Rules;
+			m_rules = Boot.PacketColours.Rules;
 			// UpdateList reads the list view and checkbox, so it must follow InitializeComponent.
 			InitializeComponent();
 			UpdateList();
@@ -97,10 +96,10 @@ namespace LayerView
 
 		void OnOK(object sender, EventArgs e)
 		{
-			PacketColours rules = Boot.PacketColours;
+			PacketColours colours = Boot.PacketColours;
 			// Saved only on OK; list order is the order the rules are applied.
-			rules.Rules = m_rules;
-			rules.Save();
+			colours.Rules = m_rules;
+			colours.Save();
 		}
 
 		public List<PacketColourRule> Rules

@@ -36,15 +36,15 @@ namespace LayerView
             // for port or count columns.
             bool usingReverseDNSMode = s.PermitRDNS;
 		    List<SessionTransfer> transfers = s.SessionTransfers;
-		    string hostAddress = s.LocalAddress;
+		    string localAddress = s.LocalAddress;
 		    // Host names are looked up only when the session permits reverse DNS and the address
 		    // is present; otherwise null is passed on to the formatter.
-		    string hostName = (hostAddress == null || !usingReverseDNSMode) ? null : Boot.RDNSResolver.GetHostName(hostAddress);
+		    string localName = (localAddress == null || !usingReverseDNSMode) ? null : Boot.RDNSResolver.GetHostName(localAddress);
 		    string remoteAddress = s.RemoteAddress;
 		    string remoteName = (remoteAddress == null || !usingReverseDNSMode) ? null : Boot.RDNSResolver.GetHostName(remoteAddress);
 			
             if ("localip".Equals(col))
-                return LayerUtilities.FormatIPHostName(s.LocalAddress, hostName, (DrawHostType)Properties.Settings.Default.ConversationsHostNameFormat);
+                return LayerUtilities.FormatIPHostName(s.LocalAddress, localName, (DrawHostType)Properties.Settings.Default.ConversationsHostNameFormat);
             else if ("remoteip".Equals(col))
                 return LayerUtilities.FormatIPHostName(s.RemoteAddress, remoteName, (DrawHostType)Properties.Settings.Default.ConversationsHostNameFormat);
             else if ("localport".Equals(col)) {
