@@ -166,11 +166,11 @@ namespace LayerView
                     nBindContext = nInterface,
                     nPacketFilter = nPacketFilter,
                 };
-            uint pIn = 0;
+            uint nOut = 0;
 
             // Both buffers stay pinned across the call so the driver sees fixed addresses; they
             // are freed whether or not the call succeeded.
-            GCHandle pinOut = GCHandle.Alloc(pIn, GCHandleType.Pinned);
+            GCHandle pinOut = GCHandle.Alloc(nOut, GCHandleType.Pinned);
             GCHandle pinStruct = GCHandle.Alloc(lvOpenDevice, GCHandleType.Pinned);
 
             uint nBytesReturned = 0;
@@ -181,7 +181,7 @@ namespace LayerView
                 pinStruct.AddrOfPinnedObject(),
                 (uint)Marshal.SizeOf(lvOpenDevice),
                 pinOut.AddrOfPinnedObject(),
-                (uint)Marshal.SizeOf(pIn),
+                (uint)Marshal.SizeOf(nOut),
                 ref nBytesReturned,
                 IntPtr.Zero) != 0)
             {
@@ -236,14 +236,14 @@ namespace LayerView
 
                 byte[] byAll = new byte[nSize];
 
-                uint nMarkerEnd = nMarker;
+                uint nBytesRead = nMarker;
 
                 GCHandle pinAll = GCHandle.Alloc(byAll, GCHandleType.Pinned);
                 bool bSuccess = (ReadFile(
                                     m_hDriver,
                                     pinAll.AddrOfPinnedObject(),
                                     nSize,
-                                    ref nMarkerEnd,
+                                    ref nBytesRead,
                                     IntPtr.Zero) != 0);
 
                 if (!bSuccess)
@@ -252,7 +252,7 @@ namespace LayerView
                 // The buffer holds records of a 4-byte little-endian length followed by that many
                 // bytes. For example 3C 00 00 00 gives a 60-byte packet and the next record starts
                 // 64 bytes on.
-                while (bSuccess && nPos + 4 < nMarkerEnd)
+                while (bSuccess && nPos + 4 < nBytesRead)
                 {
                     int nLength = (byAll[nPos] | (byAll[nPos + 1] << 8) | (byAll[nPos + 2] << 16) | (byAll[nPos + 3] << 24));
                     // A length with the top bit set reads as negative and ends parsing of the rest
