@@ -100,16 +100,16 @@ namespace LayerView.Protocols.L5
             {
                 // Upstream data is split into lines on CRLF, and each line is checked on its own
                 // for a command verb.
-                StringTokenizer followto = new StringTokenizer(by, nStart, nLen, "**\r\n", false);
+                StringTokenizer stLines = new StringTokenizer(by, nStart, nLen, "**\r\n", false);
 
                 // loop through all lines, parsing any that we think are relevant
-                while (followto.HasMoreTokens())
+                while (stLines.HasMoreTokens())
                 {
                     // process each entire line in turn
-                    string next = followto.GetNextToken();
+                    string next = stLines.GetNextToken();
                     // TokenStart already includes nStart, so it is an absolute byte offset into the
                     // buffer.
-                    int nPos = followto.TokenStart;
+                    int nPos = stLines.TokenStart;
 
                     // pull the words out of the particular line
                     int n = next.IndexOf(' ');
@@ -260,11 +260,10 @@ namespace LayerView.Protocols.L5
                     if (n > 0)
                     {
                         nEnd = n;
-                        string p = args.Substring(0, n);
-                        string addr = args.Substring(n + 1);
+                        string sParams = args.Substring(n + 1);
                         // The parameters run from after the space to the end of the stripped
                         // arguments.
-                        vals.Add(new PacketDataValue("mailparams", addr, (nArgsStart + n + 1)*8, (args.Length - n - 1)*8));
+                        vals.Add(new PacketDataValue("mailparams", sParams, (nArgsStart + n + 1)*8, (args.Length - n - 1)*8));
                     }
                     vals.Add(new PacketDataValue("mailfrom", args.Substring(0, nEnd).Trim(), nArgsStart*8, nEnd*8));
                     return true;
@@ -290,9 +289,8 @@ namespace LayerView.Protocols.L5
                     if (n > 0)
                     {
                         nEnd = n;
-                        string p = args.Substring(0, n);
-                        string addr = args.Substring(n + 1);
-                        vals.Add(new PacketDataValue("rcptparams", addr, (nArgsStart + n + 1)*8, (args.Length - n - 1)*8));
+                        string sParams = args.Substring(n + 1);
+                        vals.Add(new PacketDataValue("rcptparams", sParams, (nArgsStart + n + 1)*8, (args.Length - n - 1)*8));
                     }
                     vals.Add(new PacketDataValue("rcptto", args.Substring(0, nEnd).Trim(), nArgsStart*8 , nEnd*8));
                     return true;
@@ -314,8 +312,8 @@ namespace LayerView.Protocols.L5
                 if (args.Length > 0)
                 {
                     // The topic is text, usually a command name such as "HELP MAIL".
-                    string id = args.Trim();
-                    vals.Add(new PacketDataValue("help", id, nArgsStart*8, nArgsLen*8));
+                    string topic = args.Trim();
+                    vals.Add(new PacketDataValue("help", topic, nArgsStart*8, nArgsLen*8));
                 }
                 return true;
             }
