@@ -134,13 +134,13 @@ namespace LayerView
                                         " && "+layer4Lower+".dstport"+"="+s.LocalPort+
                                         " && "+layer4Lower+".srcport"+"="+s.RemotePort+")";
 
-            string   filtertext=forwardDirection+" || "+reverseDirection;
+            string   sessionFilterText=forwardDirection+" || "+reverseDirection;
 
             // Include replaces any current filter. Exclude ANDs the negation onto the current
             // filter, which is parenthesised so that its own || cannot bind across the &&.
             if(bInclude)
             {
-                PacketFilter    f=new PacketFilter(filtertext);
+                PacketFilter    f=new PacketFilter(sessionFilterText);
                 SetFilter(f);
             }
             else
@@ -149,7 +149,7 @@ namespace LayerView
                 string          filterText=(f==null)?null:f.FilterExpression;
                 // A null or blank current filter leaves just "!(...)".
                 PacketFilter    f2=new PacketFilter((((filterText!=null) && !filterText.Trim().Equals(""))?
-                                                        ("("+filterText+") && "):"") + "!("+filtertext+")");
+                                                        ("("+filterText+") && "):"") + "!("+sessionFilterText+")");
                 SetFilter(f2);
             }
         }
