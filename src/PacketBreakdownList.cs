@@ -82,10 +82,10 @@ namespace LayerView
         {
             // Grouping nodes made by FindAddNodeParent carry a null value. They highlight nothing,
             // so the current highlight stays.
-            PacketDataValueTag val = (PacketDataValueTag) e.Node.Tag;
-            PacketDataValue pdv = val == null ? null : val.Value;
+            PacketDataValueTag tag = (PacketDataValueTag) e.Node.Tag;
+            PacketDataValue pdv = tag == null ? null : tag.Value;
             if (pdv != null && m_packetBreakdown != null)
-                m_packetBreakdown.SetHighlightedBits(val.Value.BitFrom, val.Value.BitLen);
+                m_packetBreakdown.SetHighlightedBits(tag.Value.BitFrom, tag.Value.BitLen);
         }
 
         private void OnAfterExpandTree(object sender, TreeViewEventArgs e)
@@ -102,13 +102,13 @@ namespace LayerView
         {
             // The size sums the item height of every visible node and takes the widest node's
             // bounds. The extra 20 px each way leave room for padding.
-            Size tg = GetTreeSize(m_tree.Nodes);
-            tg.Height += 20;
-            tg.Width += 20;
+            Size treeSize = GetTreeSize(m_tree.Nodes);
+            treeSize.Height += 20;
+            treeSize.Width += 20;
             // Only a stretchy panel takes the tree's full size as its minimum. Otherwise the tree
             // scrolls inside whatever size it is given.
             if (Stretchy)
-                MinimumSize = tg;
+                MinimumSize = treeSize;
         }
 
         private static Size GetTreeSize(TreeNodeCollection nodes)
@@ -123,7 +123,7 @@ namespace LayerView
                     if (nodes[i].IsExpanded)
                     {
                         Size s = GetTreeSize(nodes[i].Nodes);
-                        total.Height += s.Height + 0;
+                        total.Height += s.Height;
                         total.Width = Math.Max(total.Width, s.Width);
                     }
                 }
@@ -179,9 +179,6 @@ namespace LayerView
             }
             if (fld != null)
             {
-                string tag = "";
-                for (int i = 0; i < val.IterationIds.Length; i++)
-                    tag += (tag.Length == 0 ? "" : ".") + val.IterationIds[i];
                 // A value with one iteration id stays at top level, even if its field name has
                 // dots.
                 TreeNodeCollection ntc = val.IterationIds.Length > 1 ? FindAddNodeParent(ref nodes, val.Field, val.IterationIds, fields) : null;
@@ -257,8 +254,8 @@ namespace LayerView
             Graphics g = e.Graphics;
 
             Font fb = new Font(Font.FontFamily, 8.0f, FontStyle.Bold);
-            const int HEAD_LEFT_PADDING = 1;
-            int nHeadHeight = fb.Height + 2 * HEAD_LEFT_PADDING;
+            const int HEAD_PADDING = 1;
+            int nHeadHeight = fb.Height + 2 * HEAD_PADDING;
             Point pHeadFrom = new Point(Width / 2, 0),
                   pHeadTo = new Point(Width / 2, nHeadHeight);
             // The two middle stops sit almost together, which gives a sharp colour step a third of
@@ -291,7 +288,7 @@ namespace LayerView
             }
             g.DrawString(sDisplayString, fb,
                 bIsErrorLayer ? Brushes.Gray : Brushes.Black, 
-                new Point(nTextLeft, HEAD_LEFT_PADDING));
+                new Point(nTextLeft, HEAD_PADDING));
             lgbrushHead.Dispose();
             fb.Dispose();
 
