@@ -290,7 +290,7 @@ namespace LayerView {
 			// stop image, so the same click starts or stops capture depending on what SetSniffing
 			// last set.
 			if (sender == m_go && m_go.ImageIndex == 0) {
-				m_appPanel.StartSniffing((uint)(Properties.Settings.Default.PromiscuousMode ? PF_SOCKET.PROMISCUOUS : PF_SOCKET.NON_PROMISCUOUS));
+				m_appPanel.StartSniffing(Properties.Settings.Default.PromiscuousMode ? PF_SOCKET.PROMISCUOUS : PF_SOCKET.NON_PROMISCUOUS);
 			} else if (sender == m_go && m_go.ImageIndex == 1) {
 				m_appPanel.StopSniffing();
 			} else if (sender == m_new) {

@@ -31,7 +31,7 @@ namespace LayerView
         {
             // Major version in bits 24 and up, minor in bits 16-23, build in the low 16 bits: 1,
             // 11 and 1003.
-            get { return (ushort)1 << 24 | 11 << 16 | 1003; }
+            get { return 1 << 24 | 11 << 16 | 1003; }
         }
 		/// <summary>
 		/// Minor is padded to two digits and build to four, so the value above formats as

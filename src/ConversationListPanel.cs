@@ -581,10 +581,8 @@ namespace LayerView
                     }
                     if (di != null)
                     {
-						int nExpandedHeight = this.MeasureSessionHeight(nSessionId, true);
-						int nContractedHeight = this.MeasureSessionHeight(nSessionId, false);
-						di.ExpandedHeight = nExpandedHeight;
-                        di.ContractedHeight = nContractedHeight;
+                        di.ExpandedHeight = this.MeasureSessionHeight(nSessionId, true);
+                        di.ContractedHeight = this.MeasureSessionHeight(nSessionId, false);
                     }
                     i++;
                 }
@@ -780,7 +778,7 @@ namespace LayerView
 				// Rows are drawn in data coordinates: the transform shifts by the scroll offset
 				// and down by the table header height, so a row at data y 0 lands just under the
 				// header strip.
-				g.TranslateTransform(0, (float)(-nScroll + nTableRowHeight));
+				g.TranslateTransform(0, -nScroll + nTableRowHeight);
 
 				// generate draw info
 				this.RegenerateDrawInfos(false);
@@ -902,7 +900,7 @@ namespace LayerView
 					m_vScroll.Visible = m_vScroll.Maximum > this.Height;
 
 				// draw the table headers
-				g.TranslateTransform(0, (float)(nScroll - nTableRowHeight));
+				g.TranslateTransform(0, nScroll - nTableRowHeight);
 				Rectangle rTableHdr = new Rectangle(0, 0, nAvailWidth - 1, nTableRowHeight - 1);
 				using (Brush b = LayerUtilities.getGradientBrush(new Point(0, 0), new Point(0, nTableRowHeight), new float[] { 0f, 0.3999f, 0.4f, 1.0f }, new Color[] { LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFFFFFFF), LayerUtilities.ToColour(0xFFF7F8FA), LayerUtilities.ToColour(0xFFF1F2F4) })) g.FillRectangle(b, rTableHdr);
 				using (Pen pen = new Pen(LayerUtilities.ToColour(0xFFD5D5D5))) g.DrawLine(pen, rTableHdr.X, rTableHdr.Y + rTableHdr.Height, rTableHdr.X + rTableHdr.Width, rTableHdr.Y + rTableHdr.Height);

@@ -48,7 +48,7 @@ namespace LayerView
       // The payload length comes from TotalLength minus HeaderLength, so HeaderLength must be in
       // the same units as TotalLength.
       uint nDataLen = this.TotalLength - this.HeaderLength;
-      uint nDataPos = (uint)m_nPos + this.HeaderLength;
+      uint nDataPos = m_nPos + this.HeaderLength;
       
       // Returns null instead of reading past the buffer when the captured bytes are fewer than the
       // length claimed.
@@ -63,7 +63,7 @@ namespace LayerView
 
     public virtual uint GetDataStartPos()
   	{
-  	  return (uint)m_nPos + this.HeaderLength;
+  	  return m_nPos + this.HeaderLength;
   	}
     #endregion
   }

@@ -262,8 +262,7 @@ namespace LayerView
                 // declare a constructor taking exactly that type, otherwise cinfo is null and
                 // Invoke throws.
                 ConstructorInfo cinfo = type.GetConstructor(new Type[] { s.GetType() });
-                object[] oargs = new object[] { s };
-                Layer5Decoder decoder = (Layer5Decoder)cinfo.Invoke(oargs);
+                Layer5Decoder decoder = (Layer5Decoder)cinfo.Invoke(new object[] { s });
                 // Decoders that only handle single packets are rejected, so a null result also
                 // means "no whole-session decoder".
                 if (decoder.IsValidSessionDecoder()) return decoder;

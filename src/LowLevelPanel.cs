@@ -113,7 +113,7 @@ namespace LayerView
 
       m_lowLevelBorder = new MyUserControl();
       m_lowLevelBorder.BorderEdges = MyUserControl.Borders.BorderAll;
-      m_lowLevelBorder.BorderColour = LayerUtilities.ToColour( (uint)0xffa0a0a0);
+      m_lowLevelBorder.BorderColour = LayerUtilities.ToColour(0xffa0a0a0);
       m_lowLevelBorder.Padding = new Padding(1);
       m_lowLevelBorder.Dock = DockStyle.Fill;
       m_lowLevelBorder.Controls.Add(this.m_lowLevel);
@@ -178,10 +178,9 @@ namespace LayerView
       Packet curPacket = null;
       if (m_lowLevel.SelectedItems.Count > 0)
       {
-        var selectedListViewItem = m_lowLevel.SelectedItems[0];
         // The Tag holds the packet Id as a boxed uint, set in GetListViewItem, so this unboxing
         // cast must match that type.
-        uint nPacketId = (uint)selectedListViewItem.Tag;
+        uint nPacketId = (uint)m_lowLevel.SelectedItems[0].Tag;
         curPacket = m_appPanel.PacketDump.GetPacket(nPacketId);
       }
       m_hexDump.SetPacket(curPacket);
@@ -407,8 +406,7 @@ namespace LayerView
           m_nLowLevelMaxPacketIdx = (int)nMaxPacketId;
         }
 
-        int count = m_lowLevel.Items.Count;
-        if (count > 0)
+        if (m_lowLevel.Items.Count > 0)
         {
           // After each refresh the newest row is scrolled into view, so live capture follows the
           // tail.

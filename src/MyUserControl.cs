@@ -117,9 +117,7 @@ namespace LayerView
 
 			m_hitRegions = m_tempHitRegions;
 
-			var edges = BorderEdges;
-
-			if ( edges != Borders.BorderNone )
+			if ( BorderEdges != Borders.BorderNone )
 			{
 				// The HDC-based Graphics is disposed before ReleaseHdc, and every GetHdc is paired
 				// with one ReleaseHdc.

@@ -85,9 +85,7 @@ namespace LayerView
 				ListViewItem item = new ListViewItem(m_showExpressions.Checked ? m_rules[i].Filter.FilterExpression : m_rules[i].Name);
 				// Otherwise the sample cell takes the row's colours, not the rule's.
 				item.UseItemStyleForSubItems = false;
-				ListViewItem.ListViewSubItem sub;
-				sub = new ListViewItem.ListViewSubItem(item, "Sample", m_rules[i].TextColour, m_rules[i].BackgroundColour, Font);
-				item.SubItems.Add(sub);
+				item.SubItems.Add(new ListViewItem.ListViewSubItem(item, "Sample", m_rules[i].TextColour, m_rules[i].BackgroundColour, Font));
 				m_rulesListbox.Items.Add(item);
 			}
 			m_colColour.AutoResize(ColumnHeaderAutoResizeStyle.ColumnContent);

@@ -351,7 +351,7 @@ namespace LayerView
                     m_nScrollPos, nHexAreaLeft, nHeight + m_nScrollPos);
 
                 // Calculate the rectangle which the entire data occupies
-                int nTotalHeight = nCharHeight * (int)Math.Ceiling(((float)aData.Length / (float)m_nHexAlign));
+                int nTotalHeight = nCharHeight * (int)Math.Ceiling((float)aData.Length / m_nHexAlign);
                 // Both rectangles are in unscrolled content coordinates and start at y 0. The text
                 // area runs to the control's right edge.
                 m_rHex = new Rectangle(0, 0, nHexAreaLeft, nTotalHeight);

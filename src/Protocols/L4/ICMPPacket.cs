@@ -68,8 +68,8 @@ namespace LayerView.Protocols.L4
 			// the header, so the hex dump can highlight it. For example, seq at m_nPos=34 starts
 			// at bit 34*8+48 = 320. Id and seq are read for every type.
 			DataValues = new LayerView.PacketDataValue[]{ 
-				new PacketDataValue( "type", (uint)type, (int)(m_nPos*8), 8, type + (typeDsc==null?"":" - " + typeDsc)),
-				new PacketDataValue( "code", (uint)code, (int)(m_nPos*8+8), 8, code + (codeDsc==null?"":" - " + codeDsc)),
+				new PacketDataValue( "type", type, (int)(m_nPos*8), 8, type + (typeDsc==null?"":" - " + typeDsc)),
+				new PacketDataValue( "code", code, (int)(m_nPos*8+8), 8, code + (codeDsc==null?"":" - " + codeDsc)),
         new PacketDataValue( "cksum", GetUIntAt(16, 16), (int)m_nPos*8+16, 16),
         new PacketDataValue( "id", GetUIntAt(32, 16), (int)m_nPos*8+32, 16),
         new PacketDataValue( "seq", GetUIntAt(48, 16), (int)m_nPos*8+48, 16)
