@@ -183,7 +183,7 @@ namespace LayerView
 			}
 			else if(sender==m_mTraceBeginTrace)
 			{
-                m_appPanel.StartSniffing((uint)(Properties.Settings.Default.PromiscuousMode ? 32 : 139));
+                m_appPanel.StartSniffing(Properties.Settings.Default.PromiscuousMode ? PF_SOCKET.PROMISCUOUS : PF_SOCKET.NON_PROMISCUOUS);
 			}
 			else if(sender==m_mTraceStopTrace)
 			{
@@ -761,7 +761,7 @@ namespace LayerView
 			this.m_appPanel.Name="m_appPanel";
 			this.m_appPanel.Size=new System.Drawing.Size(640,453);
 			this.m_appPanel.TabIndex=2;
-			this.m_appPanel.View=1;
+			this.m_appPanel.View=AppPanel.VIEW_LOWLEVEL;
 			// 
 			// m_mToolsPreferences
 			// 

@@ -225,7 +225,7 @@ namespace LayerView
         private int ReadPackets(uint nSize, out byte[][] by)
         {
             by = null;
-            int nError = 0;
+            int nError = ERROR_SUCCESS;
             List<byte[]> lInStack = null;
 
             // Starting value of the bytes-read count, overwritten by ReadFile.

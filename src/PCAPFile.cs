@@ -80,7 +80,7 @@ namespace LayerView
 			uint nMagic = bin.ReadUInt32();
 			// The magic read in the file's opposite byte order means every later field must be
 			// byte-swapped.
-			m_bSwapEndian = nMagic == 3569595041;
+			m_bSwapEndian = nMagic == 0xD4C3B2A1;
 			// The remaining header fields are read only to advance past them.
 			SwapEndian(bin.ReadUInt16());
 			SwapEndian(bin.ReadUInt16());
@@ -150,10 +150,10 @@ namespace LayerView
 		bool WriteHeader(BinaryWriter bin)
 		{
 			// Written by BinaryWriter in little-endian, so readers see the native-order magic.
-			bin.Write((uint)2712847316);	// Magic Number
+			bin.Write(0xA1B2C3D4);	// Magic Number
 			bin.Write((ushort)2);	// Major Version (2)
 			bin.Write((ushort)4);	// Minor Version (4)
-			bin.Write((int)0);		// Time Zone
+			bin.Write(0);		// Time Zone
 			bin.Write((uint)0);		// Timestamp precision
 			bin.Write((uint)65535);	// Max packet length
 			bin.Write((uint)1);		// Link type

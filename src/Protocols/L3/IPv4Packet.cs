@@ -187,7 +187,7 @@ namespace LayerView.Protocols.L3
 
         public byte[] Options
         {
-            get { return GetBytesAt(20, OptionsLength); }
+            get { return GetBytesAt(MINLENGTH, OptionsLength); }
         }
 
         private uint OptionsLength
